@@ -1,0 +1,13 @@
+/*
+ * Defines ClockMode, whose four states are numbered from Idle at 0 in declaration order.
+ */
+namespace TelbeTra
+{
+    public enum ClockMode
+    {
+        Idle,
+        Recording,
+        Syncing,
+        Previewing
+    }
+}

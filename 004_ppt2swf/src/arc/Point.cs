@@ -1,0 +1,6 @@
+using ppt2swf.utils;
+using office = Microsoft.Office.Core;
+using PowerPoint = Microsoft.Office.Interop.PowerPoint;
+
+namespace ppt2swf.arc {
+}
