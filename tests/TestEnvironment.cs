@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using Microsoft.Win32;
+
+namespace Coral.Tests
+{
+    /// <summary>
+    /// Points the registry values an installer writes at this build's install folder, and the per-user
+    /// folder (%APPDATA%) at a fresh temporary folder, as the setup script does for a user.
+    /// </summary>
+    public static class TestEnvironment
+    {
+        public static readonly string RepoRoot = FindRepoRoot();
+        public static readonly string InstallDir = Path.Combine(RepoRoot, "build", "Coral") + Path.DirectorySeparatorChar;
+
+        static TestEnvironment()
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Example Vendor\Coral\Coral"))
+                key.SetValue("Install Path", InstallDir);
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Example Vendor\Coral\Coral"))
+                key.SetValue("Current Language", "en");
+            Environment.SetEnvironmentVariable("APPDATA", NewTempDir("appdata"));
+        }
+
+        /// <summary>Makes sure the static setup ran.</summary>
+        public static void Init() { }
+
+        public static string NewTempDir(string name)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "coral-tests", name + "-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        private static string FindRepoRoot()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (dir != null && !File.Exists(Path.Combine(dir, "Coral.sln")))
+                dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
+            return dir;
+        }
+    }
+}
