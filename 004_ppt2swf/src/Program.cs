@@ -19,11 +19,14 @@ namespace ppt2swf
             Presentation pres = oPpt.ActivePresentation;
 
             string outDir = pres.Path + "\\" + Path.GetFileNameWithoutExtension(pres.Name) + "_coral_files\\";
-            PptConverter cc = new PptConverter(pres, outDir, "J:\\temp\\1\\", "C:\\Program Files\\Fenvivan Scientific\\Coral\\", "en");
+            string installDir = (string)Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Example Vendor\\Coral\\Coral").GetValue("Install Path");
+            PptConverter cc = new PptConverter(pres, outDir, Path.GetTempPath(), installDir, "en");
             
             cc.CleanupFiles = false;
 
-            cc.convertSlides(PptConverter.ConvertSettings.CONVERT_ALL);
+            if (!cc.convertSlides(PptConverter.ConvertSettings.CONVERT_ALL))
+                throw cc.getException();
+            Console.WriteLine(cc.getTempOutputDir());
         }
     }
 }

@@ -44,6 +44,14 @@ namespace ppt2swf.arc
 			settings.IndentChars = "    ";
 		}
 
+        /// <summary>
+        /// The slide AddNarration adds the narration to, before WriteToMxmlFile.
+        /// </summary>
+        public Slide Slide
+        {
+            set { slide = value; }
+        }
+
         public string WriteToMxmlFile(Slide slideToPublish, string outputDir)
         {
             // 1. init, alloc resources
@@ -83,12 +91,12 @@ namespace ppt2swf.arc
                 ShapeFactory shapeFactory = new ShapeFactory();
                 shapeFactory.TempDir = outDir;
                 shapeFactory.IdPrefix = slide.SlideID.ToString();
+                // Slide shapes carry the ids the effects target, hidden until their entrance effect
                 foreach (Shape shape in slide.Shapes)
                 {
-                    IShape wrapper = shapeFactory.Wrap(shape);
-                    if (wrapper != null && wrapper.Visible)
+                    if (shape.Visible == Microsoft.Office.Core.MsoTriState.msoTrue)
                     {
-                        wrapper.WriteMxml(writer);
+                        Ppt2SwfUtils.addShapeToSwf(writer, shape, outDir, false, hiddenObjectsList, null);
                     }
                 }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Xml;
 using Microsoft.Office.Interop.PowerPoint;
+using Microsoft.Office.Core;
 
 namespace ppt2swf.effects
 {

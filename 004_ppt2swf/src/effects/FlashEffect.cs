@@ -13,6 +13,8 @@ namespace ppt2swf.effects
 
         public static readonly ILog logger = LogManager.GetLogger(typeof(PptConverter));
 
+        protected const string mxmlns = Constants.NAMESPACE_MX;
+
         protected XmlWriter writer;
         protected Slide slide;
         protected Effect effect;

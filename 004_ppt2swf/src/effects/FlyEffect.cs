@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using ppt2swf.utils;
-using ppt2swf.arc;
 using office=Microsoft.Office.Core;
 using PowerPoint=Microsoft.Office.Interop.PowerPoint;
 

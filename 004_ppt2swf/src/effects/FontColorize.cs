@@ -49,7 +49,7 @@ namespace ppt2swf.effects
 			try
 			{
 				// All the effects seem to be set AFTER the end color
-				bool setIt = effect.Behaviors[1].SetEffect == Microsoft.Office.Core.MsoTriState.msoTrue;
+				SetEffect setIt = effect.Behaviors[1].SetEffect;
 				transition = false;
 			}
 			catch (Exception e)

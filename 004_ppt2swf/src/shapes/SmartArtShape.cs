@@ -1,5 +1,6 @@
 using System;
 using Microsoft.Office.Interop.PowerPoint;
+using Microsoft.Office.Core;
 using System.Xml;
 using ppt2swf.utils;
 

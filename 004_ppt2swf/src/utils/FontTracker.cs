@@ -402,6 +402,19 @@ namespace ppt2swf.utils
         }
 
         /// <summary>
+        /// The embedded fonts: system font name to font alias.
+        /// </summary>
+        public static Dictionary<string, string> getFontMapping()
+        {
+            Dictionary<string, string> mapping = new Dictionary<string, string>();
+            foreach (StoredFont font in fonts.Values)
+            {
+                mapping[font.FontName] = font.FontAlias;
+            }
+            return mapping;
+        }
+
+        /// <summary>
         /// Used to determine if font replacement occurred.
         /// </summary>
         public static bool hasFontSubstitutionOccurred()

@@ -8,6 +8,8 @@ namespace ppt2swf.arc.shapes
 	{
         public bool DebugMode;
 
+        protected const string mxmlns = Constants.NAMESPACE_MX;
+
         private bool _visible = true;
 		private Box _box = new Box();
         private string _id;

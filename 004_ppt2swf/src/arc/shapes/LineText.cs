@@ -48,9 +48,9 @@ namespace ppt2swf.arc.shapes
 			
 			foreach (TextShape text in Children)
 			{
-				if (Direction == TextDirection.Down)
+				if (Direction == TextDirection.Downward)
 					text.ApplyDownwardText();
-				else if (Direction == TextDirection.Up)
+				else if (Direction == TextDirection.Upward)
 					text.ApplyUpwardText();
 				AdjustForFontSize(text, maxFont);
 			}
@@ -69,12 +69,12 @@ namespace ppt2swf.arc.shapes
 			{
 				double deltaFont = maxFontSize - text.FontSize;
 				double rot = Rotation;
-                if (Direction == TextDirection.Down)
+                if (Direction == TextDirection.Downward)
 				{
 					rot += 90;
 					deltaFont *= 0.5;
 				}
-                if (Direction == TextDirection.Up)
+                if (Direction == TextDirection.Upward)
 				{
 					rot -= 90;
 					deltaFont *= 0.5;

@@ -44,13 +44,13 @@ namespace ppt2swf.arc.shapes
 
 			TextRange tr = shape.TextFrame.TextRange;
 			MsoTextOrientation orient = shape.TextFrame.Orientation;
-			_textDir = TextDirection.Normal;
+			_textDir = TextDirection.Rotation;
 			if (orient == MsoTextOrientation.msoTextOrientationDownward
 				|| orient == MsoTextOrientation.msoTextOrientationVertical
 				|| orient == MsoTextOrientation.msoTextOrientationVerticalFarEast)
-				_textDir = TextDirection.Down;
+				_textDir = TextDirection.Downward;
 			else if (orient == MsoTextOrientation.msoTextOrientationUpward)
-				_textDir = TextDirection.Up;
+				_textDir = TextDirection.Upward;
 
 			Wrap(tr);
 		}
