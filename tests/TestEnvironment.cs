@@ -20,6 +20,8 @@ namespace Coral.Tests
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Example Vendor\Coral\Coral"))
                 key.SetValue("Current Language", "en");
             Environment.SetEnvironmentVariable("APPDATA", NewTempDir("appdata"));
+            // Mono reads Environment.SpecialFolder.ApplicationData from XDG_CONFIG_HOME: the same folder.
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Environment.GetEnvironmentVariable("APPDATA"));
         }
 
         /// <summary>Makes sure the static setup ran.</summary>

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Forms;
 using TelbeTra.Base;
-using TelbeTra.Expandable;
 using log4net;
 
 namespace TelbeTra

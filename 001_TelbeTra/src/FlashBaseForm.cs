@@ -46,7 +46,8 @@ namespace TelbeTra
 			NONE = 1,
 			PUBLISH_XML = 2,
 			GLOBAL_XML = 4,
-			PLAYER_TEMPLATES_XML = 8
+			PLAYER_TEMPLATES_XML = 8,
+			BOTH = PUBLISH_XML | GLOBAL_XML
 		}
 
 		/// <summary>

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using TelbeTra.Base;
-using BelmevelUtil.Exceptions;
 
 namespace TelbeTra {
     /// <summary>

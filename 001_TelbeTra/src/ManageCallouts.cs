@@ -159,7 +159,7 @@ namespace TelbeTra
             strIncommingCalloutDataFromEditor[EditorIndex][8] = strCalloutData[5];
             strLastEditorData = new string[3];
             strLastEditorData[0] = strCalloutData[0]; // Type for Editor 
-            strLastEditorData[1] = strCalloutData[2].StripHTMLTags(); // StripHTMLTags for Editor
+            strLastEditorData[1] = BelmevelUtils.StripHTMLTags(strCalloutData[2]); // StripHTMLTags for Editor
             strLastEditorData[2] = objEditCallout.SlideWasDeleted().ToString();
         }
 
@@ -375,7 +375,7 @@ namespace TelbeTra
                 string[] tempArray = new string[9];
                 tempArray[0] = node.Attributes["slideId"].Value;
                 tempArray[1] = node.SelectSingleNode("CalloutType").InnerText;
-                tempArray[2] = node.SelectSingleNode("Content").InnerText.StripHTMLTags();
+                tempArray[2] = BelmevelUtils.StripHTMLTags(node.SelectSingleNode("Content").InnerText);
                 tempArray[3] = uniqueID.ToString();
                 // Get aditional data for the Editor
                 tempArray[4] = node.SelectSingleNode("Color").InnerText;

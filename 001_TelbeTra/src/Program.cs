@@ -5,6 +5,7 @@ using TelbeTra.Base;
 using TelbeTra.Util;
 using Microsoft.Office.Interop.PowerPoint;
 using Microsoft.Win32;
+using Application = System.Windows.Forms.Application;
 
 
 namespace TelbeTra

@@ -2,7 +2,6 @@ namespace TelbeTra {
 
 using System;
 using Global = TelbeTra.Base.Globals;
-using BaseUtil = TelbeTra.Base.BaseUtil;
 using Constants = TelbeTra.Base.Constants;
 using Util = TelbeTra.Util.BelmevelUtils;
 using UpdaterUtil = Util.UpdaterUtil;
@@ -14,7 +13,6 @@ using System.Diagnostics;
 using System.Data;
 using System.Text;
 
-using TelbeTra.Properties;
 
 public class FTPException : Exception {
 

@@ -7,9 +7,6 @@ using System.Threading;
 using TelbeTra.Base;
 using System.IO;
 using System.Xml;
-using TelbeTra.FlashHandlers;
-using ppt2swf.api;
-using ppt2swf.server;
 using ppt2swf.utils;
 using Microsoft.Office.Core;
 

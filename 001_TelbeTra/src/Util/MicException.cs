@@ -1,10 +1,10 @@
 using System;
+using errType = TelbeTra.Util.MicUtil.MicExceptionType;
 
 namespace TelbeTra.Util
 {
     public class MicException : Exception
     {
-        public enum errType { CANT_FIND_MIC, UNKNOWN }
         public errType type = errType.UNKNOWN;
         public MicException() : base() { }
         public MicException(String strMessage) : base(strMessage) { }
