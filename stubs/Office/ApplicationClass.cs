@@ -135,12 +135,14 @@ namespace Microsoft.Office.Interop.PowerPoint
             RecordOpen();
             if (old != null && old.Window != null && WindowDeactivate != null) WindowDeactivate(old, old.Window);
             if (pres != null && pres.Window != null && WindowActivate != null) WindowActivate(pres, pres.Window);
+            CommandBars.RaiseUpdate();
         }
 
         internal static void SelectionChanged(DocumentWindowImpl window, bool slidesChanged)
         {
             if (slidesChanged && SlideSelectionChanged != null) SlideSelectionChanged(new SlideRangeImpl(window.SelectedSlides));
             if (WindowSelectionChange != null) WindowSelectionChange(window.Selection);
+            CommandBars.RaiseUpdate();
         }
 
         internal static MsoTriState Tri(bool value) { return value ? MsoTriState.msoTrue : MsoTriState.msoFalse; }
