@@ -320,7 +320,7 @@ namespace Microsoft.Office.Interop.PowerPoint
                     foreach (ShapeImpl shape in shapes)
                         if (AppState.Is(shape.Visible)) Draw(g, shape);
                 }
-                bitmap.Save(file, format);
+                using (System.IO.Stream stream = System.IO.File.Create(file)) bitmap.Save(stream, format);
             }
         }
 
