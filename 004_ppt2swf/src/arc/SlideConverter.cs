@@ -226,7 +226,7 @@ namespace ppt2swf.arc
         {
             string watermarkPath = Path.GetRandomFileName() + ".png";
             var logo = Resource1.product_logo;
-            logo.Save(outDir + "\\" + watermarkPath, ImageFormat.Png);
+            logo.Save(Path.Combine(outDir, watermarkPath), ImageFormat.Png);
             return watermarkPath;
         }
 

@@ -110,7 +110,7 @@ namespace ppt2swf.utils
             {
                 // Added font must return the Font Name property for the system language
                 // otherwise we get two FontFamily names (en)Arial and (jp)Arial in the reference for embedding
-                systemFonts.Add(font.GetName(LANG_INVARIANT), font.GetName(0));
+                systemFonts[font.GetName(LANG_INVARIANT)] = font.GetName(0);
                 logger.Info("added font " + font.GetName(LANG_INVARIANT) + " :: " + font.GetName(0));
                 systemFontList.Add(font.GetName(0));
             }
