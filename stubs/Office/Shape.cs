@@ -550,7 +550,8 @@ namespace Microsoft.Office.Interop.PowerPoint
             get
             {
                 string ext = Path.GetExtension(File).ToLowerInvariant();
-                return ext == ".wav" ? PpSoundFormatType.ppSoundWAV : ext == ".mid" || ext == ".midi" ? PpSoundFormatType.ppSoundMIDI : PpSoundFormatType.ppSoundNone;
+                // PowerPoint reports an MP3 like a MIDI sound (a sound its MCI player plays), as ppt2swf's exportMediaFile expects
+                return ext == ".wav" ? PpSoundFormatType.ppSoundWAV : ext == ".mid" || ext == ".midi" || ext == ".mp3" ? PpSoundFormatType.ppSoundMIDI : PpSoundFormatType.ppSoundNone;
             }
         }
 
