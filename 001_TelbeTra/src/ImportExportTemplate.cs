@@ -411,10 +411,10 @@ namespace TelbeTra
         /// </summary>
         private DialogResult ValidateTemplates(string aFilename)
         {
-            // Splits on the last backslash: C:\t\p.xml gives folder C:\t and file p.xml, and the
+            // Splits on the last directory separator: C:\t\p.xml gives folder C:\t and file p.xml, and the
             // source thumb and images folders are then looked up under that folder.
-            string folder = aFilename.Substring(0, aFilename.LastIndexOf('\\')).TrimEnd('\\');
-            string fileName = aFilename.Substring(aFilename.LastIndexOf('\\') + 1);
+            string folder = aFilename.Substring(0, aFilename.LastIndexOf(Path.DirectorySeparatorChar)).TrimEnd('\\');
+            string fileName = aFilename.Substring(aFilename.LastIndexOf(Path.DirectorySeparatorChar) + 1);
 
             PlayerValidator pv = new PlayerValidator(folder, fileName, Globals.LANGUAGELOADER);
             if (!pv.validateWithoutCreation())
@@ -561,9 +561,9 @@ namespace TelbeTra
         {
             try
             {
-                // The source root is the folder of the imported XML, split on the last backslash
+                // The source root is the folder of the imported XML, split on the last directory separator
                 // as in ValidateTemplates.
-                string strRawFilepath = aFilename.Substring(0, aFilename.LastIndexOf('\\')).TrimEnd('\\');
+                string strRawFilepath = aFilename.Substring(0, aFilename.LastIndexOf(Path.DirectorySeparatorChar)).TrimEnd('\\');
 
                 //Make sure there are image folders before copying
                 if (!Directory.Exists(Constants.FILEPATH_PLAYER + Path.DirectorySeparatorChar + "thumb"))
@@ -991,7 +991,7 @@ namespace TelbeTra
         /// </summary>
         private bool FilterList(string aFilename, ref List<List<string>> lPaths, ref bool bWarningRaised)
         {
-            string strFilepath = aFilename.Substring(0, aFilename.LastIndexOf('\\')).TrimEnd('\\');
+            string strFilepath = aFilename.Substring(0, aFilename.LastIndexOf(Path.DirectorySeparatorChar)).TrimEnd('\\');
             strFilepath += Path.DirectorySeparatorChar + "images";
             foreach (List<string> lUnitPath in lPaths)
             {
@@ -1009,7 +1009,7 @@ namespace TelbeTra
         /// </summary>
         private bool FilterList(string aFilename, ref List<string> lPaths, ref bool bWarningRaised)
         {
-        	string strFilepath = aFilename.Substring(0, aFilename.LastIndexOf('\\')).TrimEnd('\\');
+        	string strFilepath = aFilename.Substring(0, aFilename.LastIndexOf(Path.DirectorySeparatorChar)).TrimEnd('\\');
             strFilepath += Path.DirectorySeparatorChar + "thumb";
             return AttemptToGetImage(strFilepath, lPaths, ref bWarningRaised, false);
         }
