@@ -17,7 +17,7 @@ namespace Coral.Tests
     /// <summary>Jobs 18 to 20: manage, edit, clone, import and export player templates.</summary>
     public class PlayerTests
     {
-        private const string Standard = "3f2b8c1e-5a47-4d2e-9b6a-1c0d7e4f8a21";
+        private const string Standard = "6f1c2a8e-3b4d-4e5f-9a0b-1c2d3e4f5a6b";
         private const string Compact = "8d61e0a4-2c9f-4b13-a7e5-64f0b2d9c375";
 
         public PlayerTests()
