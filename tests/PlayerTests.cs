@@ -52,6 +52,7 @@ namespace Coral.Tests
                 Property(language, "custom").ParentNode.InnerXml = "<true/>";
                 XmlDocument components = Value(Call(form, "GetComponents", language.OuterXml));
                 XmlNode next = components.SelectSingleNode("//property[@id='labels']/array/property[object/property[@id='labelCode']/string='Next']/object");
+                Assert.Equal("Button that goes to the next slide", next.SelectSingleNode("property[@id='labelDescription']/string").InnerText);
                 next.SelectSingleNode("property[@id='text']/string").InnerText = "Forward";
                 next.SelectSingleNode("property[@id='hide']").InnerXml = "<true/>";
                 Call(form, "Save", "<string>Coral Compact Blue</string>", ui.OuterXml, language.OuterXml, components.OuterXml, "<true/>");
