@@ -22,6 +22,8 @@ namespace Coral.Tests
             Environment.SetEnvironmentVariable("APPDATA", NewTempDir("appdata"));
             // Mono reads Environment.SpecialFolder.ApplicationData from XDG_CONFIG_HOME: the same folder.
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Environment.GetEnvironmentVariable("APPDATA"));
+            // Constants.LICENSE_URL: the licence-server stand-in on this machine (stubs/LicenseServer).
+            Environment.SetEnvironmentVariable("CORAL_LICENSE_URL", "http://127.0.0.1:5791/coral2/");
         }
 
         /// <summary>Makes sure the static setup ran.</summary>

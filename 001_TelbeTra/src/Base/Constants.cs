@@ -190,7 +190,8 @@ namespace TelbeTra.Base
         public static string HASHKEY_FILE = "\\coralpe.hkf";
         public static string LICENSE_FILE = "\\coralpe.lic";
         public static string REG_EXE_FILE = "\\RegisterCoralPE.exe";
-        public static string LICENSE_URL = "http://203.0.113.10/coral2/";
+        // The licence server; the setting CORAL_LICENSE_URL points it elsewhere (this machine, where a stand-in runs).
+        public static string LICENSE_URL = Environment.GetEnvironmentVariable("CORAL_LICENSE_URL") ?? "http://203.0.113.10/coral2/";
         public static string LICENSE_DATETIME_FORMAT = "dd-MM-yyyy HH:mm:ss";
         public static byte[] DES_KEY = new byte[] { 0X00, 0X00, 0X00, 0X00, 0X00, 0X00, 0X00, 0X00 };
         public static byte[] DES_IV = new byte[] { 0X00, 0X00, 0X00, 0X00, 0X00, 0X00, 0X00, 0X00 };
