@@ -1,5 +1,5 @@
-// Stand-in for the Flash Player control's COM interface (ShockwaveFlashObjects.ShockwaveFlash),
-// reached by casting an embedded Flash object in a presentation.
+// Stand-in for the Flash ActiveX control's COM interface (ShockwaveFlashObjects.ShockwaveFlash), as an embedded
+// Flash object in a presentation exposes it through OLEFormat.Object.
 namespace ShockwaveFlashObjects
 {
     public interface ShockwaveFlash
