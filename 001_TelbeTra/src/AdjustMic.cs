@@ -13,7 +13,7 @@ using Flash.External;
 
 namespace TelbeTra
 {
-    public class AdjustMic : TelbeTra.Base.FlashBaseForm
+    public class AdjustMic : TelbeTra.FlashBaseForm
     {
         private enum MESSAGES
         {

@@ -7,9 +7,6 @@ using System.Threading;
 using TelbeTra.Base;
 using System.IO;
 using System.Xml;
-using TelbeTra.FlashHandlers;
-using ppt2swf.api;
-using ppt2swf.server;
 using ppt2swf.utils;
 using Microsoft.Office.Core;
 
@@ -296,6 +293,8 @@ namespace TelbeTra.NarrationHandlers
             string lMp3File = MAIN_DIR + System.IO.Path.DirectorySeparatorChar + lFilename + Constants.DOT_MP3_FILE_EXTENSION;
             LameInProgress lLame = new LameInProgress(lWavFile, lMp3File, LameInProgress.LameMode.ConvertMp3);
             lLame.ShowDialog();
+            if (File.Exists(lMp3File))
+                File.Delete(lWavFile);
         }
 
         private void SaveSlideTimingTag(int aSlideID)
