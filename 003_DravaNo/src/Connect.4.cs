@@ -25,7 +25,7 @@ namespace DravaNo
 
         Assembly _myAssembly = Assembly.GetExecutingAssembly ();
 
-        string _strXMLPrefix = Constants.JV_NAMESPACE;
+        string _strXMLPrefix = TelbeTra.Base.Constants.JV_NAMESPACE;
         private List<PPt.Slide> _listSelectedSlides = new List<PPt.Slide>();
 
 		private bool HasAtLeastOneVisibleSlide(PPt.Presentation _activePresentation)
@@ -139,10 +139,10 @@ namespace DravaNo
                     domDoc.Load(aPublishPath);
 
                     XmlNamespaceManager nsmngr = new XmlNamespaceManager(domDoc.NameTable);
-                    nsmngr.AddNamespace(Constants.JV_NAMESPACE, _strPublishSchemaNamespace);
+                    nsmngr.AddNamespace(TelbeTra.Base.Constants.JV_NAMESPACE, _strPublishSchemaNamespace);
 
-                    XmlNode filenameNode = domDoc.SelectSingleNode(Constants.JV_NAMESPACE + ":PublishPresentation/Filename", nsmngr);
-                    XmlNode randomNumberNode = domDoc.SelectSingleNode(Constants.JV_NAMESPACE + ":PublishPresentation/PresentationID", nsmngr);
+                    XmlNode filenameNode = domDoc.SelectSingleNode(TelbeTra.Base.Constants.JV_NAMESPACE + ":PublishPresentation/Filename", nsmngr);
+                    XmlNode randomNumberNode = domDoc.SelectSingleNode(TelbeTra.Base.Constants.JV_NAMESPACE + ":PublishPresentation/PresentationID", nsmngr);
 
                     //This is because we need to get ONLY the filename, extension excluded
                     string strPublishedFilenameWithoutExt;
@@ -159,7 +159,7 @@ namespace DravaNo
 
                     if (strPublishedFilenameWithoutExt.Equals(aFilename) && randomNumberNode.InnerText.Equals(aRandomNumber))
                     {
-                        return TagMatcher.EXISTS_AND_MATCHES;
+                        return TagMatcher.FILENAME_AND_PRESENTATIONID_MATCH;
                     }
                     else if (strPublishedFilenameWithoutExt.Equals(aFilename))
                     {
@@ -190,7 +190,7 @@ namespace DravaNo
             string strFilename = this.GetNameWithoutExtension ();
             string path = _applicationObject.ActivePresentation.Path;
             // check whether there is no '\' at the end, if there isn't just add it, otherwise use it as is
-            string strOutputFolder = path.TrimEnd('\\') + "\\" + strFilename + _strDorvirexFilesDirPostFix;
+            string strOutputFolder = path.TrimEnd('\\') + "\\" + strFilename + _strJupFilesDirPostFix;
             if (Directory.Exists(strOutputFolder) && File.Exists(strOutputFolder + "\\publish.xml"))
             {
 
@@ -198,9 +198,9 @@ namespace DravaNo
                 xdoc.Load(strOutputFolder + "\\publish.xml");
 
                 XmlNamespaceManager xnsmngr = new XmlNamespaceManager(xdoc.NameTable);
-                xnsmngr.AddNamespace(Constants.JV_NAMESPACE, _strPublishSchemaNamespace);
+                xnsmngr.AddNamespace(TelbeTra.Base.Constants.JV_NAMESPACE, _strPublishSchemaNamespace);
 
-                XmlNode node = xdoc.SelectSingleNode(Constants.JV_NAMESPACE + ":PublishPresentation/Callouts/Callout[@slideId = \"" + aSlideID + "\"]", xnsmngr);
+                XmlNode node = xdoc.SelectSingleNode(TelbeTra.Base.Constants.JV_NAMESPACE + ":PublishPresentation/Callouts/Callout[@slideId = \"" + aSlideID + "\"]", xnsmngr);
                 if (node == null)
                 {
                     return false;
@@ -225,7 +225,7 @@ namespace DravaNo
             string strFilename = this.GetNameWithoutExtension();
             string path = _applicationObject.ActivePresentation.Path;
             // check whether there is no '\' at the end, if there isn't just add it, otherwise use it as is
-            string strOutputFolder = path.TrimEnd('\\') + "\\" + strFilename + _strDorvirexFilesDirPostFix;
+            string strOutputFolder = path.TrimEnd('\\') + "\\" + strFilename + _strJupFilesDirPostFix;
             if (Directory.Exists(strOutputFolder) && File.Exists(strOutputFolder + "\\publish.xml"))
             {
 
@@ -233,9 +233,9 @@ namespace DravaNo
                 xdoc.Load(strOutputFolder + "\\publish.xml");
 
                 XmlNamespaceManager xnsmngr = new XmlNamespaceManager(xdoc.NameTable);
-                xnsmngr.AddNamespace(Constants.JV_NAMESPACE, _strPublishSchemaNamespace);
+                xnsmngr.AddNamespace(TelbeTra.Base.Constants.JV_NAMESPACE, _strPublishSchemaNamespace);
 
-                XmlNode node = xdoc.SelectSingleNode(Constants.JV_NAMESPACE + ":PublishPresentation/Quizzes/Quiz[@slideId = \"" + aSlideID + "\"]", xnsmngr);
+                XmlNode node = xdoc.SelectSingleNode(TelbeTra.Base.Constants.JV_NAMESPACE + ":PublishPresentation/Quizzes/Quiz[@slideId = \"" + aSlideID + "\"]", xnsmngr);
                 if (node == null)
                 {
                     return false;
@@ -357,20 +357,20 @@ namespace DravaNo
                         keyword = "CloneExistingPlayer";
                     }
 
-                    if (string.IsNullOrEmpty(_strDorvirexFilesFolder))
+                    if (string.IsNullOrEmpty(_strJupFilesFolder))
                     {
-                        _strDorvirexFilesFolder = "null"; 
+                        _strJupFilesFolder = "null"; 
                     }
 
                     args = "\"" + _activePresentation.Path.TrimEnd(cBackslash) +
-                        "\" \"" + _activePresentation.Name + "\" \"" + _strDorvirexFilesFolder + "\" " + keyword + " " +
+                        "\" \"" + _activePresentation.Name + "\" \"" + _strJupFilesFolder + "\" " + keyword + " " +
                         System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle + " " + _intSelectedSlideID + " "
                         + templateId;
                 }
 
                 logger.Info("arguments are: " + args);
 
-                string applicationPath = BelmevelUtils.GetRegistryValue(Constants.REG_KEY_PATH) + "CoralPE.exe";
+                string applicationPath = BelmevelUtils.GetRegistryValue(TelbeTra.Base.Constants.REG_KEY_PATH) + "CoralPE.exe";
                 logger.Info("exe path is: " + applicationPath);
                 
                 // lets check if there is any running instance of CoralPE, and if there isn't start the application
@@ -472,7 +472,7 @@ namespace DravaNo
         public bool HasValidSystemDateTime()
         {
             string strGlobalSettingsFilePath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + Path.DirectorySeparatorChar + 
-                "Coral" + Path.DirectorySeparatorChar + Constants.GLOBAL_SETTINGS_FILENAME;
+                "Coral" + Path.DirectorySeparatorChar + TelbeTra.Base.Constants.GLOBAL_SETTINGS_FILENAME;
             if (File.Exists(strGlobalSettingsFilePath))
             {
                 if (File.GetLastWriteTime(strGlobalSettingsFilePath).CompareTo(DateTime.Now) > 0)
@@ -611,6 +611,53 @@ namespace DravaNo
         #endregion
         #endregion
 
+        /// <summary>
+        /// Called by PowerPoint when Coral is loaded: keeps the application, sets up the logger, the language, the mode
+        /// and the menu reader, and follows the presentation through the application events.
+        /// </summary>
+        public void OnConnection(object application, Extensibility.ext_ConnectMode connectMode, object addInInst, ref System.Array custom)
+        {
+            _applicationObject = (PPt.Application)application;
+            _addInInstance = addInInst;
+
+            try
+            {
+                initLogger(BelmevelUtils.GetRegistryValue(TelbeTra.Base.Constants.REG_KEY_PATH));
+            }
+            catch (Exception)
+            {
+            }
+
+            try
+            {
+                _LangLoader = new LangResourceLoader();
+                _bHasLangLoaderLoadedProperly = _LangLoader.GetStatusOfLanguageLoader();
+            }
+            catch (Exception)
+            {
+                _bHasLangLoaderLoadedProperly = false;
+            }
+            if (_bHasLangLoaderLoadedProperly)
+            {
+                InitializePluginHashtablesByLanguage();
+            }
+            _bHasValidSystemDateTime = HasValidSystemDateTime();
+            _bIsRibbonStandard = CheckForRibbonModeFromGlobal();
+
+            menuClickHandler = new Office._CommandBarButtonEvents_ClickEventHandler(MenuItem_Click);
+            xReader = XmlReader.Create(_myAssembly.GetManifestResourceStream("DravaNo.standardmenu.xml"));
+
+            _applicationObject.SlideSelectionChanged += _applicationObject_SlideSelectionChanged;
+            _applicationObject.PresentationNewSlide += _applicationObject_PresentationNewSlide;
+            _applicationObject.WindowDeactivate += _applicationObject_WindowDeactivate;
+            _applicationObject.AfterPresentationOpen += _applicationObject_AfterPresentationOpen;
+
+            if (_bHasLangLoaderLoadedProperly)
+            {
+                CommandBars_Update();
+            }
+        }
+
         public void OnDisconnection(Extensibility.ext_DisconnectMode disconnectMode, ref System.Array custom)
         {
 		}
@@ -685,9 +732,9 @@ namespace DravaNo
                     string strPosition = GetStringFromPosition(_toolbar.Position);
                     //Save the toolbar position and visibility to the registry
                     Microsoft.Win32.RegistryKey registryKey = TelbeTra.Util.BelmevelUtils.GetRegistryKeyWithWriteAccess();
-                    registryKey.SetValue(Constants.REG_KEY_TOOLBAR_POS, strPosition);
+                    registryKey.SetValue(TelbeTra.Base.Constants.REG_KEY_TOOLBAR_POS, strPosition);
 
-                    registryKey.SetValue(Constants.REG_KEY_TOOLBAR_VIS, _toolbar.Visible.ToString());
+                    registryKey.SetValue(TelbeTra.Base.Constants.REG_KEY_TOOLBAR_VIS, _toolbar.Visible.ToString());
                 }
                 catch (Exception)
                 {
@@ -772,6 +819,135 @@ namespace DravaNo
             bInitIsOver = true;
 		}
 
+        /// <summary>
+        /// Reads the menu item (ITEM, or POPUP with its items) at the reader's position and leaves the reader after it.
+        /// </summary>
+        private Object ReadMenuItem()
+        {
+            return new XmlDocument().ReadNode(xReader);
+        }
+
+        /// <summary>
+        /// Adds a menu item read from the standard menu to the given popup: its caption is the label of its id, its tag the
+        /// keyword it runs. The player popups are filled with the players.
+        /// </summary>
+        private void AddMenuItem(ref Office.CommandBarPopup aPopup, Object aMenuItem)
+        {
+            XmlElement xmlItem = aMenuItem as XmlElement;
+            if (xmlItem == null)
+            {
+                return;
+            }
+            string strID = xmlItem.GetAttribute("id");
+            Office.CommandBarControl ctrl;
+            if (xmlItem.Name == "POPUP")
+            {
+                Office.CommandBarPopup popup = (Office.CommandBarPopup)aPopup.Controls.Add(Office.MsoControlType.msoControlPopup, _unknown, _unknown, _unknown, true);
+                popup.Caption = (string)_ht2003Labels[strID];
+                popup.BeginGroup = xmlItem.GetAttribute("beginGroup") == "true";
+                foreach (XmlNode xmlChild in xmlItem.ChildNodes)
+                {
+                    AddMenuItem(ref popup, xmlChild);
+                }
+                if (strID == Constants.ID_DMN_EDIT_PLAYER)
+                {
+                    cbpEditPlayer = popup;
+                }
+                else if (strID == Constants.ID_BTN_CLONE_EXISTING_PLAYER)
+                {
+                    cbpCloneExistingPlayer = popup;
+                }
+                ctrl = popup;
+            }
+            else
+            {
+                Office.CommandBarButton button = (Office.CommandBarButton)aPopup.Controls.Add(Office.MsoControlType.msoControlButton, _unknown, _unknown, _unknown, true);
+                button.Caption = (string)_ht2003Labels[strID];
+                button.Tag = xmlItem.GetAttribute("tag");
+                button.BeginGroup = xmlItem.GetAttribute("beginGroup") == "true";
+                string strImage = xmlItem.GetAttribute("image");
+                if (strImage != "")
+                {
+                    button.Picture = PictureConverter.ImageToPictureDisp((System.Drawing.Image)Properties.Resources.ResourceManager.GetObject(strImage + "_small"));
+                    button.Mask = PictureConverter.ImageToPictureDisp((System.Drawing.Image)Properties.Resources.ResourceManager.GetObject(strImage + "mask_small"));
+                }
+                button.Click += menuClickHandler;
+                if (strID == Constants.ID_BTN_INSERT_CALLOUT)
+                {
+                    cmdInsertCallout = button;
+                }
+                else if (strID == Constants.ID_BTN_INSERT_QUIZ)
+                {
+                    cmdInsertQuiz = button;
+                }
+                ctrl = button;
+            }
+            ctrl.Visible = true;
+            ctrl.Enabled = true;
+            listMenuItems.AddLast(ctrl);
+            if (cbpEditPlayer != null && cbpCloneExistingPlayer != null && (ctrl == cbpEditPlayer || ctrl == cbpCloneExistingPlayer))
+            {
+                RegeneratePlayerMenus();
+            }
+            RefreshBelmevelMenu();
+        }
+
+        /// <summary>
+        /// Rebuilds the Edit Template and Clone Existing Template menus from the players, as the ribbon's dynamic menus are.
+        /// </summary>
+        private void RegeneratePlayerMenus()
+        {
+            List<String[]> lstPlayers;
+            if (!bInitIsOver)
+            {
+                lstPlayers = GetPlayers();
+            }
+            else if (!bPlayerFailure)
+            {
+                lstPlayers = GetPlayers(false);
+            }
+            else
+            {
+                lstPlayers = new List<String[]>();
+            }
+            RegeneratePlayerMenu(cbpEditPlayer, lstPlayers, Constants.EDIT_PLAYER_FORM, Constants.ID_BTN_NO_EDIT_PLAYER);
+            RegeneratePlayerMenu(cbpCloneExistingPlayer, lstPlayers, Constants.CLONE_EXISTING_PLAYER_FORM, Constants.ID_BTN_NO_CLONE_EXISTING_PLAYER);
+            RefreshBelmevelMenu();
+        }
+
+        private void RegeneratePlayerMenu(Office.CommandBarPopup aPopup, List<String[]> aPlayers, string aKeyword, string aNoPlayerID)
+        {
+            if (aPopup == null)
+            {
+                return;
+            }
+            List<Office.CommandBarControl> lstOld = new List<Office.CommandBarControl>();
+            foreach (Office.CommandBarControl ctrl in aPopup.Controls)
+            {
+                lstOld.Add(ctrl);
+            }
+            foreach (Office.CommandBarControl ctrl in lstOld)
+            {
+                listMenuItems.Remove(ctrl);
+                ctrl.Delete(_unknown);
+            }
+            foreach (String[] strPlayer in aPlayers)
+            {
+                Office.CommandBarButton button = (Office.CommandBarButton)aPopup.Controls.Add(Office.MsoControlType.msoControlButton, _unknown, _unknown, _unknown, true);
+                button.Caption = strPlayer[0];
+                button.Tag = aKeyword + strPlayer[1];
+                button.Click += menuClickHandler;
+                listMenuItems.AddLast(button);
+            }
+            if (aPlayers.Count == 0)
+            {
+                Office.CommandBarButton button = (Office.CommandBarButton)aPopup.Controls.Add(Office.MsoControlType.msoControlButton, _unknown, _unknown, _unknown, true);
+                button.Caption = (string)_ht2003Labels[aNoPlayerID];
+                button.Tag = "";
+                button.Enabled = false;
+            }
+        }
+
         private void CommandBars_Update()
         {
             if (_applicationObject.Version.Contains("11.0") ||
@@ -787,7 +963,7 @@ namespace DravaNo
                 if (_toolbar == null)
                 {
                     //We have to rebuild the whole toolbar because of an issue with command bars
-                    string strPosition = BelmevelUtils.GetRegistryValue(Constants.REG_KEY_TOOLBAR_POS);
+                    string strPosition = BelmevelUtils.GetRegistryValue(TelbeTra.Base.Constants.REG_KEY_TOOLBAR_POS);
                     Office.MsoBarPosition position = GetPositionFromString(strPosition);
                     _toolbar = _applicationObject.CommandBars.Add("Coral Toolbar", position, _unknown, true);
                     SetUpToolbar();

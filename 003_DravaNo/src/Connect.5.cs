@@ -6,7 +6,6 @@ using log4net;
 using log4net.Appender;
 using Microsoft.Office.Interop.PowerPoint;
 using Microsoft.Win32;
-using CoralPE;
 namespace DravaNo {
     public partial class Connect : IDTExtensibility2, IRibbonExtensibility {
 
@@ -52,7 +51,7 @@ namespace DravaNo {
             CommandBar commbarShapes = _applicationObject.CommandBars["Shapes"];
             ResetShortcutMenus(ref _commbarBelmevelShapesMenu, commbarShapes,
                 ref _commbutton0ShapesMenu, ref _commbutton1ShapesMenu, ref _commbutton2ShapesMenu, ref _commbutton3ShapesMenu, ref _commbutton4ShapesMenu,
-                ref _commbutton5ShapesMenu, ref _commbutton6ShapesMenu, ref _commbutton7ThumbnailsMenu, ref _commbutton8ThumbnailsMenu);
+                ref _commbutton5ShapesMenu, ref _commbutton6ShapesMenu, ref _commbutton7ShapesMenu, ref _commbutton8ShapesMenu);
             #endregion
         }
         private void ResetShortcutMenus(ref CommandBarPopup belmevelmenu, CommandBar commandbar, 

@@ -84,7 +84,7 @@ namespace DravaNo {
             button2.Mask = PictureConverter.ImageToPictureDisp(DravaNo.Properties.Resources.importnarrationmask_small);
             button2.Click += menuClickHandler;
 
-            if (!(_bIsRibbonStandard)) {
+            {
                 button3 = (CommandBarButton)commandbar.Controls.Add(MsoControlType.msoControlButton, _unknown, _unknown, _unknown, true);
                 button3.Caption = (string)_ht2003Labels["btnSyncTimings"];
                 button3.Enabled = true;

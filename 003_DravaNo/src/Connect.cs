@@ -145,6 +145,30 @@ namespace DravaNo
 
         private int intTagUniqueCounter = 0;
 
+        private bool bCooldownFlag = false;
+
+        private static readonly ILog logger = LogManager.GetLogger("Connect");
+
+        public enum ShowCommands : int { SW_HIDE = 0, SW_SHOWNORMAL = 1, SW_NORMAL = 1, SW_SHOWMINIMIZED = 2, SW_SHOWMAXIMIZED = 3, SW_MAXIMIZE = 3, SW_SHOWNOACTIVATE = 4, SW_SHOW = 5, SW_MINIMIZE = 6, SW_SHOWMINNOACTIVE = 7, SW_SHOWNA = 8, SW_RESTORE = 9, SW_SHOWDEFAULT = 10, SW_FORCEMINIMIZE = 11, SW_MAX = 11 }
+
+        /// <summary>
+        /// Hands an image to the command bars as the picture of a button.
+        /// </summary>
+        internal class PictureConverter : IPictureDisp
+        {
+            public readonly System.Drawing.Image Image;
+
+            private PictureConverter(System.Drawing.Image aImage)
+            {
+                Image = aImage;
+            }
+
+            public static IPictureDisp ImageToPictureDisp(System.Drawing.Image aImage)
+            {
+                return new PictureConverter(aImage);
+            }
+        }
+
         [DllImport("shell32.dll")]
         private static extern IntPtr ShellExecute(IntPtr hwnd, String lpOperation, String lpFile, String lpParameters, 
                 String lpDirectory, ShowCommands nShowCmd);
