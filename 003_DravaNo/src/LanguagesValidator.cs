@@ -8,7 +8,6 @@ using System.Xml.Schema;
 
 using TelbeTra.Base;
 using TelbeTra.Util;
-using TelbeTra.Dialogs;
 
 
 namespace DravaNo
