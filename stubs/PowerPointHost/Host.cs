@@ -37,7 +37,9 @@ namespace PowerPointHost
             {
                 AddIn.OnConnection(Application, ext_ConnectMode.ext_cm_Startup, null, ref custom);
                 AddIn.OnStartupComplete(ref custom);
-                string xml = ((IRibbonExtensibility)AddIn).GetCustomUI("Microsoft.PowerPoint.Presentation");
+                // PowerPoint asks for a ribbon from 2007 (12.0) on; earlier versions show the command bars only.
+                string xml = double.Parse(Application.Version, System.Globalization.CultureInfo.InvariantCulture) < 12
+                    ? null : ((IRibbonExtensibility)AddIn).GetCustomUI("Microsoft.PowerPoint.Presentation");
                 if (xml != null)
                 {
                     RibbonXml = new XmlDocument();
@@ -45,6 +47,21 @@ namespace PowerPointHost
                     Call(RibbonXml.DocumentElement.GetAttribute("onLoad"), Ribbon);
                 }
             });
+        }
+
+        /// <summary>Unloads the add-in, as PowerPoint does when it quits: OnBeginShutdown, OnDisconnection, and the
+        /// add-in's application event handlers are let go.</summary>
+        public void Unload()
+        {
+            foreach (EventInfo ev in typeof(PowerPoint.EApplication_Event).GetEvents())
+            {
+                MethodInfo handler = typeof(DravaNo.Connect).GetMethod("_applicationObject_" + ev.Name, BindingFlags.NonPublic | BindingFlags.Instance);
+                if (handler != null)
+                    ev.RemoveEventHandler(Application, Delegate.CreateDelegate(ev.EventHandlerType, AddIn, handler));
+            }
+            Array custom = new object[0];
+            AddIn.OnBeginShutdown(ref custom);
+            AddIn.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
         }
 
         /// <summary>Calls the add-in's callback of that name, as the ribbon does.</summary>
