@@ -226,7 +226,7 @@ namespace DravaNo
             foreach (DirectoryInfo dir in directories)
             {
                 String fullpath = dir.FullName;
-                String destFullPath = (dest.TrimEnd('\\')) + "\\" + (fullpath.Substring(fullpath.LastIndexOf("\\") + 1));
+                String destFullPath = (dest.TrimEnd('\\')) + "\\" + Path.GetFileName(fullpath);
                 RestoreFiles(fullpath, destFullPath);
             }
 
@@ -236,7 +236,7 @@ namespace DravaNo
                 foreach (FileInfo file in files)
                 {
                     String fullpath = file.FullName;
-                    String destFullPath = (dest.TrimEnd('\\')) + "\\" + (fullpath.Substring(fullpath.LastIndexOf("\\") + 1));
+                    String destFullPath = (dest.TrimEnd('\\')) + "\\" + Path.GetFileName(fullpath);
                     FileInfo FI = new FileInfo(destFullPath);
                     FileInfo fi = new FileInfo(fullpath);
                     if (!FI.Exists)
@@ -441,7 +441,7 @@ namespace DravaNo
                     foreach (DirectoryInfo dir in directories)
                     {
                         String fullpath = dir.FullName;
-                        String destFullPath = (aDestinationPath.TrimEnd('\\')) + "\\" + (fullpath.Substring(fullpath.LastIndexOf("\\") + 1));
+                        String destFullPath = (aDestinationPath.TrimEnd('\\')) + "\\" + Path.GetFileName(fullpath);
                         if (Directory.Exists(destFullPath))
                         {
                             Directory.Delete(destFullPath, true);
@@ -455,7 +455,7 @@ namespace DravaNo
                     foreach (FileInfo file in files)
                     {
                         String fullpath = file.FullName;
-                        String destFullPath = (aDestinationPath.TrimEnd('\\')) + "\\" + (fullpath.Substring(fullpath.LastIndexOf("\\") + 1));
+                        String destFullPath = (aDestinationPath.TrimEnd('\\')) + "\\" + Path.GetFileName(fullpath);
                         FileInfo destFileInfo = new FileInfo(destFullPath);
                         FileInfo fileInfo = new FileInfo(fullpath);
 

@@ -67,14 +67,19 @@ namespace PowerPointHost
         /// <summary>Calls the add-in's callback of that name, as the ribbon does.</summary>
         public object Call(string aCallback, params object[] aArgs)
         {
-            try
+            object result = null;
+            Run(delegate
             {
-                return typeof(DravaNo.Connect).GetMethod(aCallback).Invoke(AddIn, aArgs);
-            }
-            catch (TargetInvocationException ex)
-            {
-                throw ex.InnerException;
-            }
+                try
+                {
+                    result = typeof(DravaNo.Connect).GetMethod(aCallback).Invoke(AddIn, aArgs);
+                }
+                catch (TargetInvocationException ex)
+                {
+                    throw ex.InnerException;
+                }
+            });
+            return result;
         }
 
         /// <summary>The ribbon's controls with an id, the dynamic menus' buttons included.</summary>
@@ -114,7 +119,7 @@ namespace PowerPointHost
             XmlElement button = Controls().Find(c => c.GetAttribute("id") == aId && c.HasAttribute("onAction"));
             if (button == null)
                 throw new ArgumentException("No ribbon button " + aId);
-            Run(delegate { Call(button.GetAttribute("onAction"), new RibbonControl(button)); });
+            Call(button.GetAttribute("onAction"), new RibbonControl(button));
         }
 
         /// <summary>Clicks a command bar button (toolbar, menu or shortcut menu), as PowerPoint versions before 2007 do.</summary>
