@@ -20,7 +20,7 @@ namespace TelbeTra
 		private const float MOVIE_WIDTH = 320;
 		private const float MOVIE_HEIGHT = 240;
 
-		private Label lblMovie;
+		private System.Windows.Forms.Label lblMovie;
 		private TextBox txtMovie;
 		private Button btnBrowse;
 		private Button btnOK;
