@@ -15,6 +15,9 @@ namespace Coral.Tests
 
         static TestEnvironment()
         {
+            // Mono keeps HKLM in one folder for the whole machine; the tests keep theirs beside the build.
+            if (Type.GetType("Mono.Runtime") != null)
+                Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(RepoRoot, "build", "registry"));
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Example Vendor\Coral\Coral"))
                 key.SetValue("Install Path", InstallDir);
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Example Vendor\Coral\Coral"))
