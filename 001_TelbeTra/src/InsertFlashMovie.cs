@@ -5,7 +5,6 @@
  */
 using System;
 using System.Windows.Forms;
-using Label = System.Windows.Forms.Label;
 
 using Microsoft.Office.Interop.PowerPoint;
 using ShockwaveFlashObjects;
