@@ -407,7 +407,7 @@ namespace TelbeTra.Util
 		private static string CheckPlayerLanguage(string appPath, string configDir)
 		{
 			string playersFile = Environment.GetEnvironmentVariable("APPDATA") + @"\Coral\players\coral-players.xml";
-            String languagesFile = appPath + @"language\languages.xml";
+            String languagesFile = appPath + Base.Constants.LANGUAGES_FOLDER_NAME + Path.DirectorySeparatorChar + Base.Constants.LANGUAGES_FILENAME;
             String publishFile = configDir + "publish.xml";
 
             checkRequiredFile(publishFile);
