@@ -26,7 +26,6 @@ namespace Coral.Tests
     /// check, on a 3-slide presentation with a callout (slide 1), a quiz (slide 2) and an attached
     /// file (slide 3). Dialogs are answered the way a user would.
     /// </summary>
-    [Collection("CoralPE")]
     public class PublishTests : IDisposable
     {
         private readonly string dir, name, coralFolder, output, appData;
