@@ -293,6 +293,8 @@ namespace TelbeTra.NarrationHandlers
             string lMp3File = MAIN_DIR + System.IO.Path.DirectorySeparatorChar + lFilename + Constants.DOT_MP3_FILE_EXTENSION;
             LameInProgress lLame = new LameInProgress(lWavFile, lMp3File, LameInProgress.LameMode.ConvertMp3);
             lLame.ShowDialog();
+            if (File.Exists(lMp3File))
+                File.Delete(lWavFile);
         }
 
         private void SaveSlideTimingTag(int aSlideID)
