@@ -712,7 +712,7 @@ int mciSendStringW(const uint16_t *lpszCommand, uint16_t *lpszReturnString, int 
     int rc = mciCommand(cmd, out, sizeof out);
     pthread_mutex_unlock(&lock);
     free(cmd);
-    if (lpszReturnString && cchReturn > 0)
+    if (lpszReturnString && cchReturn > 0 && out[0])   /* a command that returns nothing leaves the buffer as it was */
         toUtf16(out, lpszReturnString, cchReturn);
     return rc;
 }
