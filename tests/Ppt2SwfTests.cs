@@ -99,6 +99,7 @@ namespace Coral.Tests
             presentation.Load(Path.Combine(converter.getTempOutputDir(), "data", "presentation.xml"));
             Assert.Equal(new[] { "Slide 1", "Slide 2", "Slide 3" }, presentation.SelectNodes("/presentation/slide/@title").Cast<XmlNode>().Select(n => n.Value));
             Assert.Equal(pres.Slides[3].SlideID.ToString(), presentation.SelectSingleNode("/presentation/slide[3]/@id").Value);
+            Assert.Contains("Remember the picture", presentation.SelectSingleNode("/presentation/slide[3]/notes").InnerText);
             Assert.Equal(Path.Combine(dir, "out", "course"), converter.getOutputDir());
             pres.Close();
         }

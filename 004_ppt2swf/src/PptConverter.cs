@@ -206,7 +206,9 @@ namespace ppt2swf
                     double scale = Constants.THUMB_MAX_SIZE / Math.Max(SlideWidth, SlideHeight);
                     slide.Export(Path.Combine(Path.Combine(Path.Combine(tempOutputDir, "data"), "thumb"), thumb), "JPG", (int)(SlideWidth * scale), (int)(SlideHeight * scale));
 
-                    SlideNotesWriter.addEntry(title, Ppt2SwfUtils.InjectEmbeddedFonts(new SlideNotes(slide).getText(true)));
+                    // the notes as the player shows them (HTML with the embedded fonts), and as text on the notes page
+                    string notes = Ppt2SwfUtils.InjectEmbeddedFonts(new SlideNotes(slide).getText(true));
+                    SlideNotesWriter.addEntry(title, HtmlUtils.StripHTMLTags(notes));
 
                     presWriter.WriteStartElement("slide");
                     presWriter.WriteAttributeString("id", slide.SlideID.ToString());
@@ -216,6 +218,7 @@ namespace ppt2swf
                     presWriter.WriteAttributeString("duration", sc.duration);
                     XmlNode toc = slideNode != null ? slideNode["DisplayInTOC"] : null;
                     presWriter.WriteAttributeString("toc", toc != null ? toc.InnerText : Constants.YES);
+                    presWriter.WriteElementString("notes", notes);
                     if (searchEnabled)
                     {
                         foreach (Shape shape in slide.Shapes)
