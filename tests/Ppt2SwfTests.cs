@@ -91,7 +91,7 @@ namespace Coral.Tests
             string id = Regex.Match(Mxml(converter, pres.Slides[2]), "<mx:Fade target=\"\\{(\\w+)\\}\"").Groups[1].Value;
             Assert.Matches("id=\"" + id + "\"[^>]*visible=\"false\"|visible=\"false\"[^>]*id=\"" + id + "\"", Mxml(converter, pres.Slides[2]));
             Assert.Matches("id=\"" + id + "_p2\"[^>]*>\\s*<mx:Text [^>]*text=\"Second \"", Mxml(converter, pres.Slides[2]));
-            Assert.Contains("<jv:CustomSound", Mxml(converter, pres.Slides[3]));
+            Assert.Matches("<jv:CustomSound duration=\"2\\d\\d[.\\d]*\" source=\"@Embed\\(source='../../../snd_slide_\\d+_shape_\\d+.mp3'\\)\" target=\"\\{mainCanvas\\}\"", Mxml(converter, pres.Slides[3]));
             Assert.True(File.Exists(Path.Combine(swfDir, "FontLoader.swf")));
             Assert.Contains("Remember the picture", File.ReadAllText(Path.Combine(swfDir, "slide-notes.html")));
 

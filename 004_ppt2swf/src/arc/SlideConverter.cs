@@ -384,7 +384,7 @@ namespace ppt2swf.arc
                 mediaShape.Name = CORAL_NARRATION;
 
                 Effect audioPlayEffect = slide.TimeLine.MainSequence.AddEffect(mediaShape, MsoAnimEffect.msoAnimEffectMediaPlay, MsoAnimateByLevel.msoAnimateLevelNone, MsoAnimTriggerType.msoAnimTriggerWithPrevious, 1);
-                audioPlayEffect.Timing.Duration = duration;
+                audioPlayEffect.Timing.Duration = duration / 1000f;   // the MP3 length is in milliseconds, the timing in seconds
 
                 if (audioPlayEffect.Index > 1)
                 {
