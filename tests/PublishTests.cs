@@ -151,7 +151,7 @@ namespace Coral.Tests
         [Fact]
         public void PreviewPresentationBuildsThePlayerOfAllSlides()
         {
-            dialogs.Answer("ReviewThenCopy", "No");
+            dialogs.Answer("ReviewThenCopyPreviewPresentation", "No");
             PreviewPresentation preview = (PreviewPresentation)Start("Util.PreviewPresentation", SlideId(1));
 
             string folder = Path.Combine(Path.GetTempPath(), "Coral", name);
@@ -257,7 +257,7 @@ namespace Coral.Tests
         public void AMissingAttachedFileLeadsToManageAttachments()
         {
             File.Delete(Path.Combine(dir, "handout.txt"));
-            dialogs.Answer("AttachmentNotFound", "Yes");
+            dialogs.Answer("AttachmentNotFoundOnPublish", "Yes");
 
             PublishToWeb web = (PublishToWeb)Start("Util.PublishToWeb", SlideId(1));
             Assert.Equal("ManageAttachments", web.pt.strCallFunctionNext);

@@ -58,7 +58,7 @@ namespace TelbeTra.Base
                         if (ex.Code == "CompileError")
                         {
                             Exception hidden = new Exception(ex.Params[0],ex);
-                            MessageBox.Show(nw2,
+                            MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw2),
                                 String.Format(Globals.LANGUAGELOADER.GetMessageValue("UnexpectedErrorLogged"), ex.Params[1], ErrorLog.Write(hidden)),
                                 Constants.FULLPRODUCTNAME, MessageBoxButtons.OK);
                         }
@@ -68,7 +68,7 @@ namespace TelbeTra.Base
                         }
                         else
                         {
-                            MessageBox.Show(nw2,
+                            MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw2),
                                 String.Format(Globals.LANGUAGELOADER.GetMessageValue(ex.Code), ex.Params),
                                 Constants.FULLPRODUCTNAME, MessageBoxButtons.OK);
                         }
@@ -80,7 +80,7 @@ namespace TelbeTra.Base
                     {
                         if (err.Message.Contains("REGDB_E_CLASSNOTREG"))
                         {
-                            MessageBox.Show(nw2,
+                            MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw2),
                                 String.Format(Globals.LANGUAGELOADER.GetMessageValue("FlashNotInstalledError"), Constants.FULLPRODUCTNAME),
                                 Constants.FULLPRODUCTNAME,
                                 MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -90,12 +90,12 @@ namespace TelbeTra.Base
                         else if (err.Message.Contains("80010001"))
                         {
                             //  0x80010001 and CALL_E_CANTCALLOUTONINPUTSYNCCALL  
-                            MessageBox.Show(nw2, String.Format(Globals.LANGUAGELOADER.GetMessageValue("PPTIsBusyKindlyTryAgain"), Constants.PRODUCTNAME),
+                            MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw2), String.Format(Globals.LANGUAGELOADER.GetMessageValue("PPTIsBusyKindlyTryAgain"), Constants.PRODUCTNAME),
                                 Constants.FULLPRODUCTNAME, MessageBoxButtons.OK);
                         }
                         else
                         {
-                            MessageBox.Show(nw2, String.Format(Globals.LANGUAGELOADER.GetMessageValue("UnexpectedErrorLogged"), ErrorLog.Write(err)),
+                            MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw2), String.Format(Globals.LANGUAGELOADER.GetMessageValue("UnexpectedErrorLogged"), ErrorLog.Write(err)),
                                 Constants.FULLPRODUCTNAME, MessageBoxButtons.OK);
                         }
                         return;
@@ -108,7 +108,7 @@ namespace TelbeTra.Base
                         if (err.StackTrace.Contains("TelbeTra.Util.PreviewSlide..ctor()")
                             || err.StackTrace.Contains("TelbeTra.Util.PreviewPresentation..ctor()"))
                         {
-                            MessageBox.Show(nw2,
+                            MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw2),
 
                                 String.Format(Globals.LANGUAGELOADER.GetMessageValue("FlashNotInstalledError"), Constants.FULLPRODUCTNAME),
                                 Constants.FULLPRODUCTNAME,
@@ -121,7 +121,7 @@ namespace TelbeTra.Base
                     //  for FTP
                     if (err.GetType() == typeof(FTPException))
                     {
-                        MessageBox.Show(nw2, Globals.LANGUAGELOADER.GetMessageValue(err.Message), Constants.FULLPRODUCTNAME, MessageBoxButtons.OK);
+                        MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw2), Globals.LANGUAGELOADER.GetMessageValue(err.Message), Constants.FULLPRODUCTNAME, MessageBoxButtons.OK);
                         return;
                     }
 
@@ -130,11 +130,11 @@ namespace TelbeTra.Base
                         switch (((MicException)err).type)
                         {
                             case MicUtil.MicExceptionType.MIC_DISABLED:
-                                MessageBox.Show(nw2, Globals.LANGUAGELOADER.GetMessageValue("MicDisabledByAdmin")
+                                MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw2), Globals.LANGUAGELOADER.GetMessageValue("MicDisabledByAdmin")
                                     , Constants.FULLPRODUCTNAME, MessageBoxButtons.OK, MessageBoxIcon.Error);
                                 break;
                             default:
-                                MessageBox.Show(nw2, Globals.LANGUAGELOADER.GetMessageValue("MicAcquisitionError")
+                                MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw2), Globals.LANGUAGELOADER.GetMessageValue("MicAcquisitionError")
                                     , Constants.FULLPRODUCTNAME, MessageBoxButtons.OK, MessageBoxIcon.Error);
                                 break;
                         }
@@ -142,7 +142,7 @@ namespace TelbeTra.Base
                     }
                     if (err.GetType() == typeof(ScreenCaptureException))
                     {
-                        MessageBox.Show(nw2, Globals.LANGUAGELOADER.GetMessageValue("ScreenCaptureError")
+                        MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw2), Globals.LANGUAGELOADER.GetMessageValue("ScreenCaptureError")
                             , Constants.FULLPRODUCTNAME, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         return;
                     }
@@ -151,7 +151,7 @@ namespace TelbeTra.Base
                         if (err.InnerException.GetType() == typeof(COMException) &&
                             err.InnerException.Message.Contains("80010001"))
                         {
-                            MessageBox.Show(nw2, String.Format(Globals.LANGUAGELOADER.GetMessageValue("PPTIsBusyKindlyTryAgain"), Constants.PRODUCTNAME),
+                            MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw2), String.Format(Globals.LANGUAGELOADER.GetMessageValue("PPTIsBusyKindlyTryAgain"), Constants.PRODUCTNAME),
                                 Constants.FULLPRODUCTNAME, MessageBoxButtons.OK);
                             return;
                         }
@@ -161,7 +161,7 @@ namespace TelbeTra.Base
                             || err.InnerException is NullReferenceException && (err.InnerException.StackTrace.Contains("PublishToWeb..ctor()") 
                             || err.InnerException.StackTrace.Contains("PublishToLMS..ctor()")) && err.InnerException.StackTrace.Contains("PublishTo..ctor"))
                         {
-                            MessageBox.Show(nw2,
+                            MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw2),
                                 String.Format(Globals.LANGUAGELOADER.GetMessageValue("FlashNotInstalledError"), Constants.FULLPRODUCTNAME),
                                 Constants.FULLPRODUCTNAME,  
                                 MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -175,17 +175,17 @@ namespace TelbeTra.Base
                         string strErrMsg = Globals.LANGUAGELOADER.GetMessageValue(ex.Code);
                         if (ex.Params != null)
                             strErrMsg = string.Format(strErrMsg, ex.Params);
-                        MessageBox.Show(nw2, strErrMsg, Constants.FULLPRODUCTNAME, MessageBoxButtons.OK);
+                        MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw2), strErrMsg, Constants.FULLPRODUCTNAME, MessageBoxButtons.OK);
                         return;
                     }
 
                     if (bForceNotUnknownError)
                     {
-                        MessageBox.Show(nw2, err.Message, Constants.FULLPRODUCTNAME, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw2), err.Message, Constants.FULLPRODUCTNAME, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
                     else
                     {
-                        MessageBox.Show(nw2, String.Format(Globals.LANGUAGELOADER.GetMessageValue("UnexpectedErrorLogged"), ErrorLog.Write(err)),
+                        MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw2), String.Format(Globals.LANGUAGELOADER.GetMessageValue("UnexpectedErrorLogged"), ErrorLog.Write(err)),
                             Constants.FULLPRODUCTNAME, MessageBoxButtons.OK);
                     }
             }
@@ -195,12 +195,12 @@ namespace TelbeTra.Base
                     {
                         //  if this fails, try to show the error in the message box
                         //  without trying to log it
-                        MessageBox.Show(nw2, String.Format(Globals.LANGUAGELOADER.GetMessageValue("UnexpectedErrorNotLogged"), ErrorLog.FormErrorMessage(err)),
+                        MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw2), String.Format(Globals.LANGUAGELOADER.GetMessageValue("UnexpectedErrorNotLogged"), ErrorLog.FormErrorMessage(err)),
                             Constants.FULLPRODUCTNAME, MessageBoxButtons.OK);
                     }
                     catch (Exception)
                     {
-                        MessageBox.Show(nw2,
+                        MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw2),
                             "The language file assigned to your system's language cannot be found! Kindly attempt to reinstall.",
                             Constants.FULLPRODUCTNAME, MessageBoxButtons.OK);
                     }

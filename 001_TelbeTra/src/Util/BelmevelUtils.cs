@@ -496,7 +496,7 @@ namespace TelbeTra.Util
 				} 
 				else 
 				{
-					result = System.Windows.Forms.MessageBox.Show(nw, Globals.LANGUAGELOADER.GetMessageValue("DefaultLanguageOrFail"), Base.Constants.PRODUCTNAME, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
+					result = System.Windows.Forms.MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw), Globals.LANGUAGELOADER.GetMessageValue("DefaultLanguageOrFail"), Base.Constants.PRODUCTNAME, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
 				}
 			
 				if (result == DialogResult.OK)
@@ -604,6 +604,15 @@ namespace TelbeTra.Util
 			return xmlElement;
 		}
 			
+		/// <summary>
+		/// The owner for a message box over PowerPoint's window; none when PowerPoint has no window handle
+		/// (Mono's MessageBox takes only windows of this process as owners).
+		/// </summary>
+		public static System.Windows.Forms.IWin32Window MessageBoxOwner(System.Windows.Forms.NativeWindow nw)
+		{
+			return nw.Handle == IntPtr.Zero ? null : nw;
+		}
+
 		public static string StripHTMLTags(string strText, string strHTMLTag, string strReplaceWithStart, string strReplaceWithEnd)
 		{
 			strText = new Regex(@"\<\s*?"+strHTMLTag+@"[^\>]*/?\>").Replace(strText, strReplaceWithStart); //start tag

@@ -89,7 +89,7 @@ namespace TelbeTra.Util
 
                     if (!PublishTo.CheckIfFileAttachmentsExist())
                     {
-                        DialogResult result = MessageBox.Show(nw2, Globals.LANGUAGELOADER.GetMessageValue("AttachmentNotFoundOnPublish"),
+                        DialogResult result = MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw2), Globals.LANGUAGELOADER.GetMessageValue("AttachmentNotFoundOnPublish"),
                                         Constants.FULLPRODUCTNAME, MessageBoxButtons.YesNoCancel,
                                         MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
                         if (result == DialogResult.Yes)
@@ -113,7 +113,7 @@ namespace TelbeTra.Util
 
                     if (PublishTo.PromptForCustomTabsAndMaxView())
                     {
-                        if (MessageBox.Show(nw2, Globals.LANGUAGELOADER.GetMessageValue("MaximizedCantViewCustomTabs"),
+                        if (MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw2), Globals.LANGUAGELOADER.GetMessageValue("MaximizedCantViewCustomTabs"),
                                             Constants.FULLPRODUCTNAME, MessageBoxButtons.YesNo,
                                             MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.No)
                         {
@@ -238,7 +238,7 @@ namespace TelbeTra.Util
                 ApplicationClass pptApp = new ApplicationClass();
                 nw.AssignHandle((IntPtr)pptApp.HWND);
 
-                if (System.Windows.Forms.MessageBox.Show(nw,
+                if (System.Windows.Forms.MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw),
                     Globals.LANGUAGELOADER.GetMessageValue("ReviewThenCopyPreviewPresentation"),
                     Globals.LANGUAGELOADER.GetMessageValue("ReviewThenCopyPreviewPresentationCaption"),  
                     MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1)
@@ -259,7 +259,7 @@ namespace TelbeTra.Util
 
                         Player.PlaceTitleInHTMLPlayer(destPath, strTitle);
 
-                        System.Windows.Forms.MessageBox.Show(nw, String.Format(Globals.LANGUAGELOADER.GetMessageValue("PreviewCopied"), destPath),
+                        System.Windows.Forms.MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw), String.Format(Globals.LANGUAGELOADER.GetMessageValue("PreviewCopied"), destPath),
                                                         Constants.FULLPRODUCTNAME, MessageBoxButtons.OK);
                     }
                 }

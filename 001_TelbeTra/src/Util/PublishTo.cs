@@ -120,7 +120,7 @@ namespace TelbeTra.Util
                 //alert user if attachment file not found
                 if (!CheckIfFileAttachmentsExist())
                 {
-                    DialogResult drResult = System.Windows.Forms.MessageBox.Show(nw, Globals.LANGUAGELOADER.GetMessageValue("AttachmentNotFoundOnPublish"), Constants.FULLPRODUCTNAME, System.Windows.Forms.MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
+                    DialogResult drResult = System.Windows.Forms.MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw), Globals.LANGUAGELOADER.GetMessageValue("AttachmentNotFoundOnPublish"), Constants.FULLPRODUCTNAME, System.Windows.Forms.MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
 
                     if (drResult == System.Windows.Forms.DialogResult.Yes)
                     {
@@ -137,7 +137,7 @@ namespace TelbeTra.Util
                 //if in maximized view, custom tabs were not chosen...
                 if (bCheckForMaxView && PromptForCustomTabsAndMaxView())
                 {
-                    if (System.Windows.Forms.MessageBox.Show(nw, Globals.LANGUAGELOADER.GetMessageValue("MaximizedCantViewCustomTabs"), Constants.FULLPRODUCTNAME, System.Windows.Forms.MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.No)
+                    if (System.Windows.Forms.MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw), Globals.LANGUAGELOADER.GetMessageValue("MaximizedCantViewCustomTabs"), Constants.FULLPRODUCTNAME, System.Windows.Forms.MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.No)
                     {
                         return;
                     }

@@ -173,7 +173,7 @@ namespace TelbeTra.Util
                         nw.AssignHandle((IntPtr)app.HWND);
                         try
                         {
-                            if (MessageBox.Show(nw, string.Format(TelbeTra.Base.Globals.LANGUAGELOADER.GetMessageValue("PromptPublishCompletion"),
+                            if (MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw), string.Format(TelbeTra.Base.Globals.LANGUAGELOADER.GetMessageValue("PromptPublishCompletion"),
                                 strOutputDirectory), TelbeTra.Base.Constants.FULLPRODUCTNAME, MessageBoxButtons.YesNo) == DialogResult.Yes)
                             {
                                 Process.Start(strOutputDirectory);
