@@ -7,7 +7,6 @@ using static Coral.Tests.DialogDriver;
 namespace Coral.Tests
 {
     /// <summary>Callouts: InsertCallout / EditCallout on one slide, ManageCallouts on the whole presentation.</summary>
-    [Collection("CoralPE dialogs")]
     public class CalloutTests
     {
         private const string Callout257 = "<Callout slideId='257'><CalloutType>DarkCallout</CalloutType><Color>#00ff00</Color>" +

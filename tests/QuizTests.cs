@@ -9,7 +9,6 @@ using static Coral.Tests.DialogDriver;
 namespace Coral.Tests
 {
     /// <summary>Quizzes: InsertQuiz / EditQuiz on one slide, ManageQuiz on the whole presentation.</summary>
-    [Collection("CoralPE dialogs")]
     public class QuizTests
     {
         private static string Quiz(string slideId, string question) =>
