@@ -2,9 +2,6 @@ using System;
 using System.IO;
 using Microsoft.Win32;
 
-// CoralPE's Globals and the Office stand-in hold one state per process, as in the programs: tests take turns.
-[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Coral.Tests
 {
     /// <summary>
