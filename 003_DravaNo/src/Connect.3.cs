@@ -435,7 +435,7 @@ namespace DravaNo
         bool CheckPublishXML(string aPath)
         {
             logger.Info("@CheckPublishXML: Starting Check.");
-            string strTrueJupPath = aPath.Substring(0, aPath.LastIndexOf("\\"));
+            string strTrueJupPath = aPath.Substring(0, aPath.LastIndexOfAny(new char[] { '\\', Path.DirectorySeparatorChar }));
 
             if (Directory.Exists(strTrueJupPath))
             {
