@@ -110,7 +110,7 @@ namespace ppt2swf.utils
             {
                 // Added font must return the Font Name property for the system language
                 // otherwise we get two FontFamily names (en)Arial and (jp)Arial in the reference for embedding
-                systemFonts.Add(font.GetName(LANG_INVARIANT), font.GetName(0));
+                systemFonts[font.GetName(LANG_INVARIANT)] = font.GetName(0);
                 logger.Info("added font " + font.GetName(LANG_INVARIANT) + " :: " + font.GetName(0));
                 systemFontList.Add(font.GetName(0));
             }
@@ -399,6 +399,19 @@ namespace ppt2swf.utils
         public static List<string> getGenericSystemFontsAsList()
         {
             return genericFontList;
+        }
+
+        /// <summary>
+        /// The embedded fonts: system font name to font alias.
+        /// </summary>
+        public static Dictionary<string, string> getFontMapping()
+        {
+            Dictionary<string, string> mapping = new Dictionary<string, string>();
+            foreach (StoredFont font in fonts.Values)
+            {
+                mapping[font.FontName] = font.FontAlias;
+            }
+            return mapping;
         }
 
         /// <summary>
