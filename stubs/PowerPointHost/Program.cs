@@ -37,7 +37,12 @@ namespace PowerPointHost
                 if (host.RibbonXml != null)
                     host.Press(args[1]);
                 else
-                    host.Click(Find(host.Application.CommandBars, args[1]));
+                {
+                    CommandBarControl button = Find(host.Application.CommandBars, args[1]);
+                    if (button == null)
+                        throw new ArgumentException("No command bar button " + args[1]);
+                    host.Click(button);
+                }
                 Console.WriteLine("done");
             }
             return 0;
@@ -67,7 +72,7 @@ namespace PowerPointHost
                 if (found != null)
                     return found;
             }
-            throw new ArgumentException("No command bar button " + aTag);
+            return null;
         }
     }
 }
