@@ -15,6 +15,7 @@ namespace Coral.Tests
     /// <summary>
     /// ppt2swf (job 26): a presentation made in the Office stand-in, converted as CoralPE's preview and publish do.
     /// </summary>
+    [Collection("CoralPE dialogs")]
     public class Ppt2SwfTests
     {
         private readonly string dir = TestEnvironment.NewTempDir("ppt2swf");
