@@ -37,8 +37,8 @@ if source.lower().endswith('.mxml'):
         errors.append('%s: Error: %s' % (source, e))
 else:
     # ActionScript: brackets must balance outside strings, comments and XML literals
-    code = re.sub(r'//[^\n]*|/\*.*?\*/|"(?:\\.|[^"\\\n])*"|\'(?:\\.|[^\'\\\n])*\'', '', text, flags=re.S)
-    code = re.sub(r'=\s*<(\w+)[\s>].*?</\1>', '=', code, flags=re.S)
+    code = re.sub(r'=\s*<(\w+)[\s>].*?</\1>', '=', text, flags=re.S)
+    code = re.sub(r'//[^\n]*|/\*.*?\*/|"(?:\\.|[^"\\\n])*"|\'(?:\\.|[^\'\\\n])*\'', '', code, flags=re.S)
     stack = []
     for n, line in enumerate(code.split('\n'), 1):
         for c in line:
