@@ -392,7 +392,7 @@ namespace DravaNo
                     {
                         System.Diagnostics.Process proc = new System.Diagnostics.Process();
                         proc.EnableRaisingEvents = false;
-                        proc.StartInfo.FileName = belmevelInstallPath.TrimEnd(System.IO.Path.DirectorySeparatorChar) + TelbeTra.Base.Constants.REG_EXE_FILE;
+                        proc.StartInfo.FileName = (belmevelInstallPath.TrimEnd(System.IO.Path.DirectorySeparatorChar) + TelbeTra.Base.Constants.REG_EXE_FILE).Replace('\\', System.IO.Path.DirectorySeparatorChar);
                         proc.StartInfo.Arguments = "";
                         proc.Start();
                         proc.WaitForExit();
