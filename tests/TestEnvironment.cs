@@ -15,6 +15,9 @@ namespace Coral.Tests
 
         static TestEnvironment()
         {
+            // Mono keeps HKLM in one folder for the whole machine; the tests keep theirs beside the build.
+            if (Type.GetType("Mono.Runtime") != null)
+                Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(RepoRoot, "build", "registry"));
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Example Vendor\Coral\Coral"))
                 key.SetValue("Install Path", InstallDir);
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Example Vendor\Coral\Coral"))
@@ -22,6 +25,8 @@ namespace Coral.Tests
             Environment.SetEnvironmentVariable("APPDATA", NewTempDir("appdata"));
             // Mono reads Environment.SpecialFolder.ApplicationData from XDG_CONFIG_HOME: the same folder.
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Environment.GetEnvironmentVariable("APPDATA"));
+            // Constants.LICENSE_URL: the licence-server stand-in on this machine (stubs/LicenseServer).
+            Environment.SetEnvironmentVariable("CORAL_LICENSE_URL", "http://127.0.0.1:5791/coral2/");
         }
 
         /// <summary>Makes sure the static setup ran.</summary>
