@@ -23,9 +23,6 @@ namespace Coral.Tests
         public Ppt2SwfTests()
         {
             TestEnvironment.Init();
-            // the native stand-ins (winmm) the converter loads, found by Mono beside the assemblies
-            foreach (string lib in Directory.GetFiles(TestEnvironment.InstallDir, "lib*.so"))
-                File.Copy(lib, Path.Combine(Path.GetDirectoryName(typeof(PptConverter).Assembly.Location), Path.GetFileName(lib)), true);
             string settings = Environment.GetEnvironmentVariable("APPDATA") + "/Coral";
             Directory.CreateDirectory(settings);
             File.WriteAllText(settings + "/coral-settings.xml", "<coral:Global xmlns:coral=\"urn:coral-settings-schema\"><FlashCompSettings>"
