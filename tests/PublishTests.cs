@@ -361,9 +361,11 @@ namespace Coral.Tests
 
             private void Watch()
             {
-                while (!stop)
+                while (true)
                 {
                     Thread.Sleep(200);
+                    if (stop) // the next test's dialogs are not this one's to answer
+                        return;
                     Form[] forms;
                     try { forms = System.Windows.Forms.Application.OpenForms.Cast<Form>().ToArray(); }
                     catch (InvalidOperationException) { continue; }
