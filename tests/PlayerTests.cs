@@ -144,6 +144,21 @@ namespace Coral.Tests
             Assert.Equal(DialogResult.Cancel, import.DialogResult);
             Assert.Equal(new[] { Message("ImportTemplateNotValid") }, messages);
             Assert.Equal(before, File.ReadAllText(Path.Combine(PlayersFolder, "coral-players.xml")));
+
+            // An image outside the images folder stops the copy after the merge: the players file comes back from its backup.
+            doc.DocumentElement.RemoveChild(doc.SelectSingleNode("//player[@id='" + Standard + "']"));
+            string outsideId = Guid.NewGuid().ToString();
+            compact.SetAttribute("id", outsideId);
+            compact["name"].InnerText = "Coral Outside";
+            compact.SelectSingleNode("uisettings/navpane/imgfilename").InnerText = "../coral-players.xml";
+            doc.Save(exported);
+            File.Copy(Path.Combine(work, "players", "thumb", newId + ".png"), Path.Combine(work, "players", "thumb", outsideId + ".png"));
+            import = Start("ImportTemplate", "null");
+            messages = Run(import, null, exported, "OK");
+            Assert.Equal(DialogResult.Cancel, import.DialogResult);
+            string logged = Message("UnexpectedErrorLogged", "|").Split('|')[0];
+            Assert.Contains("Invalid image file name", File.ReadAllText(messages.Single().Substring(logged.Length).TrimEnd('.')));
+            Assert.Equal(before, File.ReadAllText(Path.Combine(PlayersFolder, "coral-players.xml")));
         }
 
         [Fact]
