@@ -132,7 +132,7 @@ namespace Coral.Tests
         }
 
         [Fact]
-        public void ImportNarrationCopiesAWavAndConvertsItToMp3()
+        public void ImportNarrationConvertsAWavToMp3AndCopiesAnMp3()
         {
             fileToOpen = Path.Combine(dir, "spoken.wav");
             WriteSilentWav(fileToOpen, 1500);
@@ -142,9 +142,13 @@ namespace Coral.Tests
                 Call(form, "extShowXButton");
                 Assert.Equal("<number>1</number>", Call(form, "genGetMode"));
                 Assert.Equal("<true/>", Call(form, "impImportFile", 257));
+                fileToOpen = Path.Combine(dir, "spoken.mp3");
+                System.Diagnostics.Process.Start("lame", "--quiet \"" + Path.Combine(dir, "spoken.wav") + "\" \"" + fileToOpen + "\"").WaitForExit();
+                Assert.Equal("<true/>", Call(form, "impImportFile", 256));
                 Call(form, "genDoQuit", true);
             });
             Assert.True(new FileInfo(Path.Combine(filesFolder, "narration", "slide00257.mp3")).Length > 0);
+            Assert.Equal(new FileInfo(Path.Combine(dir, "spoken.mp3")).Length, new FileInfo(Path.Combine(filesFolder, "narration", "slide00256.mp3")).Length);
         }
 
         [Fact]
