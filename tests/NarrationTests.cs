@@ -22,7 +22,7 @@ namespace Coral.Tests
     /// creates it after setting Globals from its arguments, shown, and driven with the calls its movie makes. The sound
     /// card is stubs/native's libwinmm.so; lame.exe hands on to Debian's lame.
     /// </summary>
-    public class NarrationTests
+    public class NarrationTests : IDisposable
     {
         private readonly string coralFolder, dir, filesFolder, pptFile;
         private readonly List<string> messages = new List<string>();
@@ -177,6 +177,11 @@ namespace Coral.Tests
             Assert.Equal(MsoTriState.msoFalse, Reopen().Slides.FindBySlideID(257).SlideShowTransition.AdvanceOnTime);
         }
 
+        public void Dispose()
+        {
+            new ApplicationClass().Presentations.Cast<Presentation>().ToList().ForEach(p => p.Close());
+        }
+
         /// <summary>As Program.Main: Globals from the arguments, then the class named by args[3].</summary>
         private Form Start(string className, int slideId)
         {
@@ -260,7 +265,7 @@ namespace Coral.Tests
 
         private Presentation Reopen()
         {
-            new ApplicationClass().Presentations.Cast<Presentation>().ToList().ForEach(p => p.Close());
+            Dispose();
             return new ApplicationClass().Presentations.Open(pptFile);
         }
 
