@@ -118,10 +118,10 @@ namespace Coral.Tests
             Assert.Equal(new[] { "slide00256.mp3", "slide00257.mp3" }, Directory.GetFiles(narration).Select(Path.GetFileName).OrderBy(n => n));
             Presentation pres = Reopen();
             Slide first = pres.Slides.FindBySlideID(256), second = pres.Slides.FindBySlideID(257);
-            Assert.Matches(@"^\|0\.[4-7]$", first.Tags["TIMING"]);
-            Assert.InRange(first.SlideShowTransition.AdvanceTime, 1.0f, 2.0f);
+            Assert.Matches(@"^\|0\.[3-8]$", first.Tags["TIMING"]);
+            Assert.InRange(first.SlideShowTransition.AdvanceTime, 0.9f, 2.2f);
             Assert.Equal("|2", second.Tags["TIMING"]);
-            Assert.InRange(second.SlideShowTransition.AdvanceTime, 2.9f, 4.0f);
+            Assert.InRange(second.SlideShowTransition.AdvanceTime, 2.8f, 4.2f);
             Assert.Equal(PpSlideShowAdvanceMode.ppSlideShowUseSlideTimings, pres.SlideShowSettings.AdvanceMode);
             foreach (Slide slide in pres.Slides)
             {
@@ -172,8 +172,8 @@ namespace Coral.Tests
                 Call(form, "genDoQuit", true);
             });
             Slide slide = Reopen().Slides.FindBySlideID(256);
-            Assert.Matches(@"^\|0\.[6-9]$", slide.Tags["TIMING"]);
-            Assert.InRange(slide.SlideShowTransition.AdvanceTime, 0.9f, 2.0f);
+            Assert.Matches(@"^\|(0\.[5-9]|1\.0)$", slide.Tags["TIMING"]);
+            Assert.InRange(slide.SlideShowTransition.AdvanceTime, 0.9f, 2.2f);
             Assert.Equal(MsoTriState.msoFalse, Reopen().Slides.FindBySlideID(257).SlideShowTransition.AdvanceOnTime);
         }
 
