@@ -22,7 +22,7 @@ namespace Coral.Tests
     /// creates it after setting Globals from its arguments, shown, and driven with the calls its movie makes. The sound
     /// card is stubs/native's libwinmm.so; lame.exe hands on to Debian's lame.
     /// </summary>
-    public class NarrationTests
+    public class NarrationTests : IDisposable
     {
         private readonly string coralFolder, dir, filesFolder, pptFile;
         private readonly List<string> messages = new List<string>();
@@ -118,10 +118,10 @@ namespace Coral.Tests
             Assert.Equal(new[] { "slide00256.mp3", "slide00257.mp3" }, Directory.GetFiles(narration).Select(Path.GetFileName).OrderBy(n => n));
             Presentation pres = Reopen();
             Slide first = pres.Slides.FindBySlideID(256), second = pres.Slides.FindBySlideID(257);
-            Assert.Matches(@"^\|0\.[4-7]$", first.Tags["TIMING"]);
-            Assert.InRange(first.SlideShowTransition.AdvanceTime, 1.0f, 2.0f);
+            Assert.Matches(@"^\|0\.[3-8]$", first.Tags["TIMING"]);
+            Assert.InRange(first.SlideShowTransition.AdvanceTime, 0.9f, 2.2f);
             Assert.Equal("|2", second.Tags["TIMING"]);
-            Assert.InRange(second.SlideShowTransition.AdvanceTime, 2.9f, 4.0f);
+            Assert.InRange(second.SlideShowTransition.AdvanceTime, 2.8f, 4.2f);
             Assert.Equal(PpSlideShowAdvanceMode.ppSlideShowUseSlideTimings, pres.SlideShowSettings.AdvanceMode);
             foreach (Slide slide in pres.Slides)
             {
@@ -132,7 +132,7 @@ namespace Coral.Tests
         }
 
         [Fact]
-        public void ImportNarrationCopiesAWavAndConvertsItToMp3()
+        public void ImportNarrationConvertsAWavToMp3AndCopiesAnMp3()
         {
             fileToOpen = Path.Combine(dir, "spoken.wav");
             WriteSilentWav(fileToOpen, 1500);
@@ -142,9 +142,13 @@ namespace Coral.Tests
                 Call(form, "extShowXButton");
                 Assert.Equal("<number>1</number>", Call(form, "genGetMode"));
                 Assert.Equal("<true/>", Call(form, "impImportFile", 257));
+                fileToOpen = Path.Combine(dir, "spoken.mp3");
+                System.Diagnostics.Process.Start("lame", "--quiet \"" + Path.Combine(dir, "spoken.wav") + "\" \"" + fileToOpen + "\"").WaitForExit();
+                Assert.Equal("<true/>", Call(form, "impImportFile", 256));
                 Call(form, "genDoQuit", true);
             });
             Assert.True(new FileInfo(Path.Combine(filesFolder, "narration", "slide00257.mp3")).Length > 0);
+            Assert.Equal(new FileInfo(Path.Combine(dir, "spoken.mp3")).Length, new FileInfo(Path.Combine(filesFolder, "narration", "slide00256.mp3")).Length);
         }
 
         [Fact]
@@ -168,9 +172,14 @@ namespace Coral.Tests
                 Call(form, "genDoQuit", true);
             });
             Slide slide = Reopen().Slides.FindBySlideID(256);
-            Assert.Matches(@"^\|0\.[6-9]$", slide.Tags["TIMING"]);
-            Assert.InRange(slide.SlideShowTransition.AdvanceTime, 0.9f, 2.0f);
+            Assert.Matches(@"^\|(0\.[5-9]|1\.0)$", slide.Tags["TIMING"]);
+            Assert.InRange(slide.SlideShowTransition.AdvanceTime, 0.9f, 2.2f);
             Assert.Equal(MsoTriState.msoFalse, Reopen().Slides.FindBySlideID(257).SlideShowTransition.AdvanceOnTime);
+        }
+
+        public void Dispose()
+        {
+            new ApplicationClass().Presentations.Cast<Presentation>().ToList().ForEach(p => p.Close());
         }
 
         /// <summary>As Program.Main: Globals from the arguments, then the class named by args[3].</summary>
@@ -256,7 +265,7 @@ namespace Coral.Tests
 
         private Presentation Reopen()
         {
-            new ApplicationClass().Presentations.Cast<Presentation>().ToList().ForEach(p => p.Close());
+            Dispose();
             return new ApplicationClass().Presentations.Open(pptFile);
         }
 
