@@ -59,7 +59,7 @@ namespace TelbeTra.Base
                         {
                             Exception hidden = new Exception(ex.Params[0],ex);
                             MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw2),
-                                String.Format(Globals.LANGUAGELOADER.GetMessageValue("UnexpectedErrorLogged"), ex.Params[1], ErrorLog.Write(hidden)),
+                                String.Format(Globals.LANGUAGELOADER.GetMessageValue("UnexpectedErrorLogged"), ErrorLog.Write(hidden)),
                                 Constants.FULLPRODUCTNAME, MessageBoxButtons.OK);
                         }
                         else if (ex.Code == "UserCancelled")
