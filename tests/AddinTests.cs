@@ -26,6 +26,9 @@ namespace Coral.Tests
         {
             TestEnvironment.Init();
             coral = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Coral");
+            // A new user: the add-in creates its per-user files at load (other classes leave partial ones).
+            if (Directory.Exists(coral))
+                Directory.Delete(coral, true);
             dir = TestEnvironment.NewTempDir("addin");
         }
 
@@ -91,8 +94,6 @@ namespace Coral.Tests
         [Fact]
         public void Load_CreatesSettingsAndPlayers_AndTheRibbonAnswers()
         {
-            if (Directory.Exists(coral))
-                Directory.Delete(coral, true);
             Host host = NewHost();
             MakePresentation(host, "Lesson.ppt");
             host.Load();
