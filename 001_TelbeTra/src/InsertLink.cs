@@ -1,8 +1,9 @@
 /*
  * Attaches a link to the selected slide or to the whole presentation. The dialog's face is the movie
  * of the "insertattachment" screen in link mode; BaseInsertForm answers its calls and writes the new
- * Attach element into the publish settings. This class supplies what the base leaves to it: the Flash
- * control, the proxy that routes the movie's calls, and the movie itself.
+ * Attach element into the publish settings (InsertFile is the same dialog in file mode). This class
+ * supplies what the base leaves to it: the Flash control, the proxy that routes the movie's calls, and
+ * the movie itself.
  */
 using System;
 using System.IO;
@@ -17,7 +18,14 @@ namespace TelbeTra
 	{
 		private AxShockwaveFlashObjects.AxShockwaveFlash axShockwaveFlash1;
 
-		public InsertLink()
+		public InsertLink() : this(Constants.INSERT_LINK_MODE, "windowTextLink")
+		{
+		}
+
+		/// <summary>
+		/// The dialog in the given insert mode (InsertFile uses it in file mode), titled by the given label.
+		/// </summary>
+		protected InsertLink(int aMode, string strWindowTextLabel)
 		{
 			InitializeComponent();
 
@@ -26,8 +34,8 @@ namespace TelbeTra
 			if (Globals.LANGUAGELOADER.GetStatusOfLanguageLoader() == false)
 			{ return; }
 
-			intMode = Constants.INSERT_LINK_MODE;
-			this.Text = String.Format(Globals.LANGUAGELOADER.GetLabelValue(Constants.INSERT_ATTACHMENT_SCREEN, "windowTextLink"), Constants.FULLPRODUCTNAME);
+			intMode = aMode;
+			this.Text = String.Format(Globals.LANGUAGELOADER.GetLabelValue(Constants.INSERT_ATTACHMENT_SCREEN, strWindowTextLabel), Constants.FULLPRODUCTNAME);
 
 			//-----------------------------------------------------------------
 			// Setup Flash External Interface
