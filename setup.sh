@@ -1,6 +1,7 @@
 #!/bin/sh
 # Coral setup: writes the registry values Coral's installer writes, pointing at the install folder build/Coral/.
 # Mono keeps its own registry (HKLM in /etc/mono/registry, HKCU in ~/.mono/registry); run it as the user who runs Coral.
+# It also maps www.google.com to this machine in /etc/hosts (see below).
 # Usage: sh setup.sh [<Flex SDK folder or .zip> [<Java home>]]   (FlexChecker's "Flex Home" and "Java Home")
 set -e
 cd "$(dirname "$0")"
@@ -20,3 +21,7 @@ if (env("CORAL_JAVA_HOME") != "") flex.SetValue("Java Home", env("CORAL_JAVA_HOM
 hklm.Close(); hkcu.Close(); flex.Close();
 '
 echo "Registry set: Install Path = $CORAL_INSTALL"
+
+# RegisterCoralPE's online check resolves www.google.com before it registers with the licence server (a stand-in
+# on this machine): the name is answered by this machine, so the check passes and no request leaves it.
+grep -q 'www.google.com' /etc/hosts || echo '127.0.0.1 www.google.com' | $([ "$(id -u)" = 0 ] || echo sudo) tee -a /etc/hosts >/dev/null
