@@ -65,6 +65,9 @@ namespace Coral.Tests
             using (Bitmap bitmap = new Bitmap(20, 10)) bitmap.Save(png);
             pres.Slides[3].Shapes.AddPicture(png, MsoTriState.msoFalse, MsoTriState.msoTrue, 10, 10, 200, 100);
             pres.Slides[3].NotesPage.Shapes.Placeholders[2].TextFrame.TextRange.Text = "Remember the picture";
+            // a Flash video, which the player plays with its own play and pause buttons
+            File.WriteAllText(Path.Combine(dir, "clip.flv"), "FLV");
+            ((ShockwaveFlashObjects.ShockwaveFlash)pres.Slides[3].Shapes.AddOLEObject(250, 10, 200, 150, "ShockwaveFlash.ShockwaveFlash").OLEFormat.Object).Movie = Path.Combine(dir, "clip.flv");
             // narration: a few silent MPEG-1 layer III frames (128 kbit/s, 44.1 kHz)
             byte[] frames = new byte[417 * 8];
             for (int i = 0; i < frames.Length; i += 417) { frames[i] = 0xFF; frames[i + 1] = 0xFB; frames[i + 2] = 0x90; frames[i + 3] = 0x64; }

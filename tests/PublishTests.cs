@@ -251,6 +251,15 @@ namespace Coral.Tests
                 Assert.True(File.Exists(Path.Combine(ftp.Root, "pub", "lms", name, "imsmanifest.xml")));
                 Assert.True(File.Exists(Path.Combine(ftp.Root, "pub", "lms", name, "player", "lms_script.js")));
             }
+
+            // Zipped: the package's files at the zip's root
+            SetGlobal("OutputOptions/Ftp", "N");
+            SetGlobal("OutputOptions/Zip", "Y");
+            SetGlobal("OutputOptions/PromptOverwrite", "N");
+            Start("Util.PublishToLMS", SlideId(1));
+            dialogs.AssertNoError();
+            using (ZipArchive archive = ZipFile.OpenRead(Path.Combine(output, name + ".zip")))
+                Assert.Contains(archive.Entries, e => e.FullName == "imsmanifest.xml");
         }
 
         [Fact]

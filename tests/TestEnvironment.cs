@@ -25,6 +25,9 @@ namespace Coral.Tests
             Environment.SetEnvironmentVariable("APPDATA", NewTempDir("appdata"));
             // Mono reads Environment.SpecialFolder.ApplicationData from XDG_CONFIG_HOME: the same folder.
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Environment.GetEnvironmentVariable("APPDATA"));
+            // Windows finds a program started by its bare name (Publisher's 7za) beside the program that starts it;
+            // Mono looks in the current folder first: the install folder, as the README's start commands run.
+            Environment.CurrentDirectory = InstallDir;
             // Constants.LICENSE_URL: the licence-server stand-in on this machine (stubs/LicenseServer).
             Environment.SetEnvironmentVariable("CORAL_LICENSE_URL", "http://127.0.0.1:5791/coral2/");
         }
