@@ -34,9 +34,12 @@ namespace Coral.Tests
             TestEnvironment.Init();
             Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", TestEnvironment.NewTempDir("desktop")); // where file dialogs open
             coralFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Coral");
-            Directory.CreateDirectory(Path.Combine(coralFolder, "players"));
-            File.WriteAllText(Path.Combine(coralFolder, "players", "coral-players.xml"), "<coral:players xmlns:coral='urn:coral-players-schema'/>");
-            WriteMicSettings("50", "CD", "44.100 KHz", "16 bits", "Stereo");
+            // A new user: the settings are the ones the add-in writes when PowerPoint loads it
+            if (Directory.Exists(coralFolder))
+                Directory.Delete(coralFolder, true);
+            PowerPointHost.Host host = new PowerPointHost.Host();
+            host.Load();
+            host.Unload();
 
             dir = TestEnvironment.NewTempDir("narration");
             pptFile = Path.Combine(dir, "lesson.ppt");
@@ -54,17 +57,15 @@ namespace Coral.Tests
         }
 
         [Fact]
-        public void AdjustMicResetsCorruptSettingsThenRecordsPlaysBackAndSavesNewOnes()
+        public void AdjustMicShowsANewUsersSettingsRecordsPlaysBackSavesNewOnesAndResetsCorruptOnes()
         {
-            WriteMicSettings("loud", "CD", "44.100 KHz", "16 bits", "Stereo");
             Form form = Start("AdjustMic", 256);
-            Assert.Contains("The microphone settings were corrupted and were reset.", messages);
-            Assert.Equal("50", MicSetting("Volume"));
-
             Show(form, () =>
             {
                 Call(form, "extShowXButton");
-                Assert.Equal("<string>50</string>", Call(form, "extLoadVol"));
+                // 50, CD, 44.1 kHz, 16 bits, Stereo
+                Assert.Equal(new[] { "50", "13", "17", "19", "21" }.Select(v => "<string>" + v + "</string>"),
+                    new[] { "extLoadVol", "extLoadPreset", "extLoadRate", "extLoadBits", "extLoadChann" }.Select(c => Call(form, c)));
                 Call(form, "extChangeVolume", 80);
                 Assert.Equal("<false/>", Call(form, "extTestRecording", 17, 19, 21)); // format kept, not defaulted
                 Assert.Equal("<true/>", Call(form, "extStartRecording", 15, 18, 20));
@@ -79,8 +80,17 @@ namespace Coral.Tests
             });
 
             Assert.Empty(Directory.GetFiles(Constants.TEMP_DIR, "test-record*.wav"));
+            Assert.Empty(messages);
             Assert.Equal(new[] { "80", "Custom", "11.025 KHz", "8 bits", "Mono" },
                 new[] { "Volume", "Preset", "SamplingRate", "SampleSize", "Channels" }.Select(MicSetting));
+
+            string settings = Path.Combine(coralFolder, "coral-settings.xml");
+            File.WriteAllText(settings, File.ReadAllText(settings).Replace("<Volume>80</Volume>", "<Volume>loud</Volume>"));
+            form = Start("AdjustMic", 256);
+            watcher.Stop();
+            form.GetType().GetMethod("CloseSettingsFile", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(form, null);
+            Assert.Contains("The microphone settings were corrupted and were reset.", messages);
+            Assert.Equal("50", MicSetting("Volume"));
         }
 
         [Fact]
@@ -120,8 +130,8 @@ namespace Coral.Tests
             Slide first = pres.Slides.FindBySlideID(256), second = pres.Slides.FindBySlideID(257);
             Assert.Matches(@"^\|0\.[3-8]$", first.Tags["TIMING"]);
             Assert.InRange(first.SlideShowTransition.AdvanceTime, 0.9f, 2.2f);
-            Assert.Equal("|2", second.Tags["TIMING"]);
-            Assert.InRange(second.SlideShowTransition.AdvanceTime, 2.8f, 4.2f);
+            Assert.Equal("|1", second.Tags["TIMING"]);
+            Assert.InRange(second.SlideShowTransition.AdvanceTime, 1.8f, 3.2f);
             Assert.Equal(PpSlideShowAdvanceMode.ppSlideShowUseSlideTimings, pres.SlideShowSettings.AdvanceMode);
             foreach (Slide slide in pres.Slides)
             {
@@ -267,14 +277,6 @@ namespace Coral.Tests
         {
             Dispose();
             return new ApplicationClass().Presentations.Open(pptFile);
-        }
-
-        private void WriteMicSettings(string volume, string preset, string rate, string size, string channels)
-        {
-            File.WriteAllText(Path.Combine(coralFolder, "coral-settings.xml"),
-                "<coral:Global xmlns:coral='urn:coral-settings-schema'><MicrophoneSettings><Volume>" + volume + "</Volume><Preset>" + preset +
-                "</Preset><SamplingRate>" + rate + "</SamplingRate><SampleSize>" + size + "</SampleSize><Channels>" + channels +
-                "</Channels></MicrophoneSettings><FlashCompSettings><TimingBtwAnimations>2</TimingBtwAnimations></FlashCompSettings></coral:Global>");
         }
 
         private string MicSetting(string name)
