@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
@@ -23,8 +24,8 @@ namespace Coral.Tests
     /// <summary>
     /// Jobs 13 to 17: preview a slide or the presentation, the publish wizard, publish to the web
     /// (folder, zip, FTP) and to an LMS. Each job starts as Program.Main starts it behind the licence
-    /// check, on a 3-slide presentation with a callout (slide 1), a quiz (slide 2) and an attached
-    /// file (slide 3). Dialogs are answered the way a user would.
+    /// check, on a 3-slide presentation with a callout (slide 1), a quiz with an image (slide 2), an attached
+    /// file (slide 3), a link to the whole presentation and two custom tabs. Dialogs are answered the way a user would.
     /// </summary>
     public class PublishTests : IDisposable
     {
@@ -51,6 +52,7 @@ namespace Coral.Tests
                 pres.Slides.Add(i, PpSlideLayout.ppLayoutTitle).Shapes.Title.TextFrame.TextRange.Text = "Slide " + i;
             pres.SaveAs(Path.Combine(dir, name + ".ppt"));
             File.WriteAllText(Path.Combine(dir, "handout.txt"), "handout");
+            File.WriteAllText(Path.Combine(dir, "diagram.png"), "diagram");
 
             WriteSettings();
         }
@@ -77,16 +79,19 @@ namespace Coral.Tests
                 slides += "<Slide id='" + SlideId(i) + "'><Title>Slide " + i + "</Title><DisplayInTOC>Y</DisplayInTOC><PublishSlide>Y</PublishSlide></Slide>";
             File.WriteAllText(Path.Combine(coralFolder, "publish.xml"), "<?xml version='1.0' encoding='utf-8'?><coral:PublishPresentation xmlns:coral='urn:publish-schema'>"
                 + "<Version>3.2.0</Version><PresentationID>1</PresentationID><Title>" + name + "</Title><LmsSettings><Identifier>" + name + "</Identifier>"
-                + "<Title>Course</Title><LessonIdentifier>L1</LessonIdentifier><LessonTitle>Lesson</LessonTitle><PassStatus>passed</PassStatus>"
-                + "<FailStatus>failed</FailStatus><PassingScore></PassingScore></LmsSettings><PlayerSettings><AllowNav>Y</AllowNav><AllowSearch>Y</AllowSearch>"
+                + "<Title>Course</Title><LessonIdentifier>L1</LessonIdentifier><LessonTitle>Lesson</LessonTitle><SlidesForPass>2</SlidesForPass><PassStatus>passed</PassStatus>"
+                + "<FailStatus>failed</FailStatus><PassingScore>80</PassingScore></LmsSettings><PlayerSettings><AllowNav>Y</AllowNav><AllowSearch>Y</AllowSearch>"
                 + "<PlayerTemplate>" + PlayerId() + "</PlayerTemplate><MaximizedView>N</MaximizedView><CompactView>Y</CompactView><ThumbnailView>N</ThumbnailView>"
                 + "<OutlineView>Y</OutlineView><LinksAndAttachments>Y</LinksAndAttachments><Loop>N</Loop></PlayerSettings><Slides>" + slides + "</Slides>"
                 + "<Callouts><Callout slideId='" + id1 + "'><CalloutType>1</CalloutType><Color>FFCC00</Color><Content><![CDATA[<p>Look here</p>]]></Content>"
                 + "<ExpandOn>1</ExpandOn><Pause>N</Pause><ResumeAfter>0</ResumeAfter></Callout></Callouts>"
-                + "<Quizzes><Quiz slideId='" + id2 + "'><QuizType>2</QuizType><Question><![CDATA[Two and two?]]></Question><Image/><RandomAnswers>N</RandomAnswers>"
+                + "<Quizzes><Quiz slideId='" + id2 + "'><QuizType>2</QuizType><Question><![CDATA[Two and two?]]></Question><Image>" + Path.Combine(dir, "diagram.png") + "</Image><RandomAnswers>N</RandomAnswers>"
                 + "<Answers><Answer>4</Answer></Answers><Choices><Choice>3</Choice><Choice>4</Choice></Choices><Explanation>Sums</Explanation></Quiz></Quizzes>"
                 + "<Attachments><Attachment slideId='" + id3 + "'><Attach id='1'><AttachType>File</AttachType><DisplayName>Handout</DisplayName><Filename>"
-                + Path.Combine(dir, "handout.txt") + "</Filename></Attach></Attachment></Attachments><CustomTabs></CustomTabs></coral:PublishPresentation>");
+                + Path.Combine(dir, "handout.txt") + "</Filename></Attach></Attachment><Attachment slideId='0'><Attach id='1'><AttachType>Link</AttachType>"
+                + "<DisplayName>Site</DisplayName><Filename>http://example.com/notes</Filename></Attach></Attachment></Attachments><CustomTabs>"
+                + "<Tab><id>999</id><TabOrder>999</TabOrder><TabTitle>dummy</TabTitle></Tab><Tab><id>1</id><TabOrder>1</TabOrder><TabTitle>Glossary</TabTitle></Tab>"
+                + "<Tab><id>2</id><TabOrder>2</TabOrder><TabTitle>Credits</TabTitle></Tab></CustomTabs></coral:PublishPresentation>");
         }
 
         private string PlayerId()
@@ -135,6 +140,28 @@ namespace Coral.Tests
             Assert.True(File.Exists(Path.Combine(folder, "data", "swf", "PlayerData.swf")));
         }
 
+        /// <summary>
+        /// The player's data as the compiler embeds it in PlayerData.swf (the compiler stand-in keeps its source there):
+        /// the course's callout, quiz with its image, attachments (the file copied) and custom tabs; no compiler sources.
+        /// </summary>
+        private XmlDocument AssertCourseData(string folder)
+        {
+            string swf = File.ReadAllText(Path.Combine(folder, "data", "swf", "PlayerData.swf"));
+            XmlDocument data = new XmlDocument();
+            data.LoadXml("<data>" + string.Concat(Regex.Matches(swf, @"XML = (<(\w+)>.*?</\2>);", RegexOptions.Singleline).Cast<Match>().Select(m => m.Groups[1].Value)) + "</data>");
+            XmlNode pres = data.SelectSingleNode("data/presentation");
+            Assert.Equal(name, pres["title"].InnerText);
+            Assert.Contains("Look here", pres.SelectSingleNode("slide[@id='" + SlideId(1) + "']/Callout/Content").InnerText);
+            Assert.Equal("quiz/diagram.png", pres.SelectSingleNode("slide[@id='" + SlideId(2) + "']/Quiz[Question='Two and two?']/Image").InnerText);
+            Assert.Equal("attachments/handout.txt", pres.SelectSingleNode("slide[@id='" + SlideId(3) + "']/Attachment/Attach/Filename").InnerText);
+            Assert.Equal("http://example.com/notes", pres.SelectSingleNode("Attachment[@slideId='0']/Attach/Filename").InnerText);
+            Assert.Equal(new[] { "Glossary", "Credits" }, pres.SelectNodes("Tab/TabTitle").Cast<XmlNode>().Select(n => n.InnerText));
+            Assert.Equal("diagram", File.ReadAllText(Path.Combine(folder, "data", "quiz", "diagram.png")));
+            Assert.Equal("handout", File.ReadAllText(Path.Combine(folder, "data", "attachments", "handout.txt")));
+            Assert.Empty(Directory.GetFiles(Path.Combine(folder, "data", "swf"), "*.mxml").Concat(Directory.GetFiles(Path.Combine(folder, "data", "swf"), "*.as")));
+            return data;
+        }
+
         [Fact]
         public void PreviewSlideBuildsThePlayerOfThatSlideInTheTempFolder()
         {
@@ -160,6 +187,7 @@ namespace Coral.Tests
             AssertPlayer(folder);
             for (int i = 1; i <= 3; i++)
                 Assert.True(File.Exists(Swf(folder, SlideId(i))));
+            AssertCourseData(folder);
         }
 
         [Fact]
@@ -211,6 +239,7 @@ namespace Coral.Tests
                 dialogs.AssertNoError();
                 Assert.Equal("", web.pt.strCallFunctionNext);
                 AssertPlayer(Path.Combine(output, name));
+                AssertCourseData(Path.Combine(output, name));
                 string zip = Path.Combine(output, name + ".zip");
                 using (ZipArchive archive = ZipFile.OpenRead(zip))
                     Assert.Contains(archive.Entries, e => e.FullName == name + "/Player.html");
@@ -235,6 +264,7 @@ namespace Coral.Tests
                 dialogs.AssertNoError();
                 string folder = Path.Combine(output, name);
                 AssertPlayer(folder);
+                Assert.Equal("80", AssertCourseData(folder).SelectSingleNode("data/playerproperties/LmsSettings/PassingScore").InnerText);
                 Assert.True(File.Exists(Path.Combine(folder, "index_lms.html")));
                 Assert.DoesNotContain("%PASS_STATUS%", File.ReadAllText(Path.Combine(folder, "player", "lms_script.js")));
 
@@ -283,7 +313,7 @@ namespace Coral.Tests
                 Flash(flash, "extDoClose");
             });
             manage.ShowDialog();
-            Assert.Equal("1", count);
+            Assert.Equal("2", count);
         }
 
         [Fact]

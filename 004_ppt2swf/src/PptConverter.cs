@@ -2,8 +2,10 @@
  * Converts the slides of a presentation into the player's slide data, in a temporary folder that
  * the caller (CoralPE's preview and publish) moves into <outDir>\<presentation name>: per slide
  * data\swf\slideNNNNN.mxml written by SlideConverter and compiled into slideNNNNN.swf by the Flex
- * compiler of the install folder, a thumbnail in data\thumb, the slide notes page, the fonts'
- * loader (FontLoader.swf) and data\presentation.xml that lists the slides.
+ * compiler of the install folder (the source removed after, unless CleanupFiles is off), a thumbnail
+ * in data\thumb, the slide notes page, the fonts' loader (FontLoader.swf) and data\presentation.xml
+ * that lists the slides with their callouts, quizzes and attachments, and the custom tabs (attached
+ * files and quiz images copied into data\attachments and data\quiz).
  */
 using System;
 using System.Collections.Generic;
@@ -173,13 +175,14 @@ namespace ppt2swf
                 settings.Indent = true;
                 presWriter = XmlWriter.Create(Path.Combine(Path.Combine(tempOutputDir, "data"), Constants.PRESENTATION_FILENAME), settings);
                 presWriter.WriteStartDocument();
+                // the presentation's own values as child elements: the player gets the root's inner XML only
                 presWriter.WriteStartElement("presentation");
-                presWriter.WriteAttributeString("title", Path.GetFileNameWithoutExtension(presentation.Name));
-                presWriter.WriteAttributeString("width", XmlConvert.ToString(SlideWidth));
-                presWriter.WriteAttributeString("height", XmlConvert.ToString(SlideHeight));
-                presWriter.WriteAttributeString("lang", defaultLanguageCode);
-                presWriter.WriteAttributeString("mode", lms ? "LMS" : "WEB");
-                presWriter.WriteAttributeString("notes", "swf/" + Constants.SLIDENOTES_FILENAME);
+                presWriter.WriteElementString("title", Path.GetFileNameWithoutExtension(presentation.Name));
+                presWriter.WriteElementString("width", XmlConvert.ToString(SlideWidth));
+                presWriter.WriteElementString("height", XmlConvert.ToString(SlideHeight));
+                presWriter.WriteElementString("lang", defaultLanguageCode);
+                presWriter.WriteElementString("mode", lms ? "LMS" : "WEB");
+                presWriter.WriteElementString("notes", "swf/" + Constants.SLIDENOTES_FILENAME);
 
                 foreach (Slide slide in slides)
                 {
@@ -228,9 +231,13 @@ namespace ppt2swf
                                 presWriter.WriteElementString("text", text);
                         }
                     }
+                    WriteRows(presWriter, publishDoc.SelectNodes("descendant::*[@slideId='" + slide.SlideID + "']"));
                     presWriter.WriteEndElement();
                 }
                 AllSlidesDone = true;
+
+                // the whole presentation's attachments and the custom tabs (not the dummy row that keeps the table)
+                WriteRows(presWriter, publishDoc.SelectNodes("descendant::*[@slideId='0'] | descendant::CustomTabs/Tab[id != '999']"));
 
                 presWriter.WriteEndElement();
                 presWriter.WriteEndDocument();
@@ -281,6 +288,38 @@ namespace ppt2swf
             {
                 throw new ConversionException(ConversionException.COMPILE_ERROR, new string[] { messages + "\n" + errors });
             }
+            // the source is not published
+            if (cleanupFiles)
+                File.Delete(source);
+        }
+
+        /// <summary>
+        /// Writes rows of publish.xml (callouts, quizzes, attachments, custom tabs) into presentation.xml. Attached files
+        /// (not links) and quiz images are copied into the player's data, and the rows name the copies.
+        /// </summary>
+        private void WriteRows(XmlWriter writer, XmlNodeList rows)
+        {
+            foreach (XmlNode row in rows)
+            {
+                foreach (XmlNode file in row.SelectNodes("Attach[translate(AttachType, 'link', 'LINK') != 'LINK']/Filename"))
+                    CopyIntoData(file, Constants.ATTACH_PATH);
+                CopyIntoData(row.SelectSingleNode("self::Quiz/Image"), Constants.QUIZ_IMG_PATH);
+                row.WriteTo(writer);
+            }
+        }
+
+        /// <summary>
+        /// Copies the file a row names into the data folder dataPath (Constants.ATTACH_PATH, QUIZ_IMG_PATH) and names the
+        /// copy in the row, relative to data\. A file that is not there stays as it is: the publish already asked about it.
+        /// </summary>
+        private void CopyIntoData(XmlNode fileNode, string dataPath)
+        {
+            if (fileNode == null || !File.Exists(fileNode.InnerText))
+                return;
+            string name = Path.GetFileName(fileNode.InnerText);
+            Directory.CreateDirectory(tempOutputDir + dataPath);
+            File.Copy(fileNode.InnerText, tempOutputDir + dataPath + name, true);
+            fileNode.InnerText = dataPath.Substring(Constants.DATA_PATH.Length).Replace('\\', '/') + name;
         }
     }
 }

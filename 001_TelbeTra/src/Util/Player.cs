@@ -3,7 +3,8 @@
  * templates (templates\web, templates\scorm1.2 for an LMS, and swf\Player.swf into the player
  * folder) into a temporary player folder beside the converter's temporary output, puts the title
  * in the HTML pages, copies the images the chosen player template names, and writes
- * data\playerproperties.xml into the converter's output, where BelmevelUtils.embedXmlsInSwf
+ * data\playerproperties.xml (the player settings, for an LMS the LMS settings too, the template,
+ * the player's language file, the fonts) into the converter's output, where BelmevelUtils.embedXmlsInSwf
  * reads it. MoveFilesToOutputDirectory then moves the player folder's contents to the output root.
  */
 using System;
@@ -104,6 +105,11 @@ namespace TelbeTra.Util
             AppendText(root, "publishmode", pmMode.ToString());
             AppendText(root, "language", strLanguageCode);
             root.AppendChild(docProps.ImportNode(nodePlayerSettings, true));
+            if (pmMode == PlayerPublishMode.LMS)
+            {
+                // the pass rules: passing score, pass and fail status, slides for a pass
+                root.AppendChild(docProps.ImportNode(docPublish.SelectSingleNode("descendant::" + Constants.LMS_SETTINGS_TABLE), true));
+            }
             root.AppendChild(docProps.ImportNode(nodePlayer, true));
 
             XmlNode nodeLanguageFile = GetPlayerLanguageFile(strInstallPath);

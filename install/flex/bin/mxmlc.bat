@@ -1,6 +1,6 @@
 #!/bin/bash
 # Stand-in for the Flex SDK's mxmlc compiler (not a compiler): checks that the MXML or ActionScript
-# input is well-formed and that every @Embed / [Embed] source exists, then writes a placeholder SWF
+# input is well-formed and that every @Embed / [Embed] source exists, then writes a placeholder SWF holding the source
 # to the file named by -output. Errors go to stderr with a non-zero exit, like mxmlc.
 # Usage: mxmlc.bat <file.mxml|file.as> [-output <file.swf>] [other mxmlc options, ignored]
 exec python3 - "$@" <<'PYTHON'
@@ -60,8 +60,10 @@ for m in re.finditer(r'Embed\(\s*(?:source\s*=\s*)?([\'"])(.*?)\1', text):
 if errors:
     sys.exit('\n'.join(errors))
 
-# A placeholder SWF: header (empty stage, 24 fps, one frame), ShowFrame and End tags.
-body = bytes([0x00, 0x00, 0x18, 0x01, 0x00, 0x40, 0x00, 0x00, 0x00])
+# A placeholder SWF: header (empty stage, 24 fps, one frame), the compiled source as binary data (tag 87, id 1:
+# what a SWF holds of its code and embedded XML, to be read back), ShowFrame and End tags.
+data = struct.pack('<HI', 1, 0) + text.encode('utf-8')
+body = bytes([0x00, 0x00, 0x18, 0x01, 0x00]) + struct.pack('<HI', (87 << 6) | 0x3f, len(data)) + data + bytes([0x40, 0x00, 0x00, 0x00])
 open(output, 'wb').write(b'FWS' + bytes([10]) + struct.pack('<I', 8 + len(body)) + body)
 print('%s (%d bytes)' % (os.path.abspath(output), 8 + len(body)))
 PYTHON
