@@ -46,7 +46,7 @@ namespace Coral.Tests
                 Call(form, "extShowXButton");
                 XmlDocument ui = Value(Call(form, "GetUISettings"));
                 Property(ui, "titleBar", "bgColor").InnerText = "#123456";
-                Property(ui, "navPane", "imgFileName").InnerText = banner;
+                Property(ui, "navPane", "imgFileName").InnerText = Value(Call(form, "SelectBanner")).InnerText;
                 XmlDocument language = Value(Call(form, "GetLanguage"));
                 Assert.Equal("en", Property(language, "code").InnerText);
                 Property(language, "custom").ParentNode.InnerXml = "<true/>";
@@ -56,7 +56,7 @@ namespace Coral.Tests
                 next.SelectSingleNode("property[@id='text']/string").InnerText = "Forward";
                 next.SelectSingleNode("property[@id='hide']").InnerXml = "<true/>";
                 Call(form, "Save", "<string>Coral Compact Blue</string>", ui.OuterXml, language.OuterXml, components.OuterXml, "<true/>");
-            });
+            }, banner);
 
             Assert.Empty(messages);
             XmlNode player = LoadPlayers().SelectSingleNode("//player[@id='" + Compact + "']");
@@ -76,15 +76,19 @@ namespace Coral.Tests
         [Fact]
         public void ClonesAPlayerUnderANewIdAndAFreeName()
         {
+            string banner = Path.Combine(TestEnvironment.NewTempDir("banner"), "clone.png");
+            new Bitmap(20, 10).Save(banner);
             Form form = Start("CloneExistingPlayer", Standard);
             List<string> messages = Run(form, delegate
             {
                 Call(form, "extShowXButton");
                 string name = Value(Call(form, "GetName")).InnerText;
                 Assert.Equal("<false/>", Call(form, "CheckIfNotInUse", "<string>CORAL STANDARD</string>"));
+                XmlDocument ui = Value(Call(form, "GetUISettings"));
+                Property(ui, "navPane", "imgFileName").InnerText = Value(Call(form, "SelectBanner")).InnerText;
                 string language = Call(form, "GetLanguage");
-                Call(form, "Save", "<string>" + name + "</string>", Call(form, "GetUISettings"), language, Call(form, "GetComponents", language), "<true/>");
-            });
+                Call(form, "Save", "<string>" + name + "</string>", ui.OuterXml, language, Call(form, "GetComponents", language), "<true/>");
+            }, banner);
 
             Assert.Empty(messages);
             XmlNodeList players = LoadPlayers().SelectNodes("//player");
@@ -95,6 +99,20 @@ namespace Coral.Tests
             Assert.Equal("Coral Standard (2)", clone["name"].InnerText);
             Assert.Equal("Coral Standard", players[0]["name"].InnerText);
             Assert.True(File.Exists(Path.Combine(PlayersFolder, "thumb", id + ".png")));
+            Assert.Equal("clone.png", clone.SelectSingleNode("uisettings/navpane/imgfilename").InnerText);
+
+            // The source keeps its image, so it still edits and clones.
+            Assert.True(File.Exists(Path.Combine(PlayersFolder, "images", "coral-standard.png")));
+            foreach (string className in new[] { "TemplateForm", "CloneExistingPlayer" })
+            {
+                form = Start(className, Standard);
+                Assert.Empty(Run(form, delegate
+                {
+                    Call(form, "extShowXButton");
+                    string language = Call(form, "GetLanguage");
+                    Call(form, "Save", Call(form, "GetName"), Call(form, "GetUISettings"), language, Call(form, "GetComponents", language), "<true/>");
+                }));
+            }
         }
 
         [Fact]

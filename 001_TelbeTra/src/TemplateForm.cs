@@ -513,12 +513,16 @@ namespace TelbeTra
                 uiSettingsNode["uiSettings"]["navPane"]["imgFileName"].InnerText = newImgBFileName;
             }
 
-            // Remove any existing navigation pane image if it is different from the newly specified navigation pane image.
+            // Remove any existing navigation pane image if it is different from the newly specified navigation pane image
+            // and no other player names it (a clone starts with its source's image).
             string oldImgFileName = this.template["uisettings"]["navpane"]["imgfilename"].InnerText;
+            bool oldImgInUse = false;
+            foreach (XmlNode imgFileName in template.OwnerDocument.SelectNodes("//player[@id != '" + template.Attributes["id"].Value + "']/uisettings/navpane/imgfilename"))
+                oldImgInUse |= imgFileName.InnerText == oldImgFileName;
             // Compares with the final stored file name, so it must run after the copy step. An old
             // a.png with a new C:\pics\b.png stored as b.png deletes images\a.png. Re-saving with
             // a.png unchanged deletes nothing. Clearing the image deletes the old file.
-            if (!String.IsNullOrEmpty(oldImgFileName) && oldImgFileName != uiSettingsNode["uiSettings"]["navPane"]["imgFileName"].InnerText)
+            if (!oldImgInUse && !String.IsNullOrEmpty(oldImgFileName) && oldImgFileName != uiSettingsNode["uiSettings"]["navPane"]["imgFileName"].InnerText)
             {
                 File.Delete(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + Path.DirectorySeparatorChar + Constants.PRODUCTNAME + Path.DirectorySeparatorChar
                           + "players" + Path.DirectorySeparatorChar + "images" + Path.DirectorySeparatorChar + oldImgFileName);
