@@ -49,7 +49,6 @@ namespace Coral.Tests
                 Property(ui, "navPane", "imgFileName").InnerText = Value(Call(form, "SelectBanner")).InnerText;
                 XmlDocument language = Value(Call(form, "GetLanguage"));
                 Assert.Equal("en", Property(language, "code").InnerText);
-                Property(language, "custom").ParentNode.InnerXml = "<true/>";
                 XmlDocument components = Value(Call(form, "GetComponents", language.OuterXml));
                 XmlNode next = components.SelectSingleNode("//property[@id='labels']/array/property[object/property[@id='labelCode']/string='Next']/object");
                 Assert.Equal("Button that goes to the next slide", next.SelectSingleNode("property[@id='labelDescription']/string").InnerText);
@@ -69,6 +68,7 @@ namespace Coral.Tests
             XmlElement label = (XmlElement)player.SelectSingleNode("labels/Navigation/Next");
             Assert.Equal("Forward", label.InnerText);
             Assert.Equal("true", label.GetAttribute("hide"));
+            Assert.Equal("true", ((XmlElement)player.SelectSingleNode("labels/Tabs/Thumbnails")).GetAttribute("hide"));
             using (Image thumbnail = Image.FromFile(Path.Combine(PlayersFolder, "thumb", Compact + ".png")))
                 Assert.Equal(new Size(575, 365), thumbnail.Size);
         }
