@@ -107,6 +107,8 @@ namespace Coral.Tests
             Assert.EndsWith("(hidden)", host.Describe(Control(host, "btnSyncTimings")));
             Assert.DoesNotContain("(hidden)", host.Describe(Control(host, "btnSwitchToAdvanced")));
             Assert.Equal("P", host.Call("GetKeyTip", new RibbonControl(Control(host, "btnPublishWizard"))));
+            List<XmlElement> tipped = host.Controls().FindAll(c => c.HasAttribute("getKeytip") && c.LocalName != "tab");
+            Assert.Equal(tipped.Count, new HashSet<object>(tipped.ConvertAll(c => host.Call("GetKeyTip", new RibbonControl(c)))).Count);
 
             // The player menus list the players, copied from the install folder on first use.
             XmlElement edit = Control(host, "dmnEditPlayer" + DefaultPlayer);
@@ -250,6 +252,8 @@ namespace Coral.Tests
             foreach (CommandBarControl control in toolbar.Controls)
                 if (control.Tag == "toolbar_BelmevelHelp")
                     help = control;
+                else if (control.Tag == "toolbar_ManageCallouts")
+                    Assert.Equal("Manage Callouts", control.Caption);
             host.Click(help);
             string message = new TelbeTra.Base.LangResourceLoader().GetMessageValue("HelpNotFound");
             Assert.Equal(new[] { "Coral: " + message }, host.Dialogs.ToArray());
