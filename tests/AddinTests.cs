@@ -248,12 +248,13 @@ namespace Coral.Tests
                 Assert.True(popup.Controls.Count > 0, bar);
             }
 
-            CommandBarControl help = null;
+            CommandBarControl help = null, manageCallouts = null;
             foreach (CommandBarControl control in toolbar.Controls)
                 if (control.Tag == "toolbar_BelmevelHelp")
                     help = control;
                 else if (control.Tag == "toolbar_ManageCallouts")
-                    Assert.Equal("Manage Callouts", control.Caption);
+                    manageCallouts = control;
+            Assert.Equal("Manage Callouts", manageCallouts.Caption);
             host.Click(help);
             string message = new TelbeTra.Base.LangResourceLoader().GetMessageValue("HelpNotFound");
             Assert.Equal(new[] { "Coral: " + message }, host.Dialogs.ToArray());
