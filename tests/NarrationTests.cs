@@ -32,7 +32,6 @@ namespace Coral.Tests
         public NarrationTests()
         {
             TestEnvironment.Init();
-            Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", TestEnvironment.NewTempDir("desktop")); // where file dialogs open
             coralFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Coral");
             // A new user: the settings are the ones the add-in writes when PowerPoint loads it
             if (Directory.Exists(coralFolder))

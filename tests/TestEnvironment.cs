@@ -25,6 +25,8 @@ namespace Coral.Tests
             Environment.SetEnvironmentVariable("APPDATA", NewTempDir("appdata"));
             // Mono reads Environment.SpecialFolder.ApplicationData from XDG_CONFIG_HOME: the same folder.
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Environment.GetEnvironmentVariable("APPDATA"));
+            // Mono's file dialogs open on the desktop they last used: one that exists
+            Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", NewTempDir("desktop"));
             // Windows finds a program started by its bare name (Publisher's 7za) beside the program that starts it;
             // Mono looks in the current folder first: the install folder, as the README's start commands run.
             Environment.CurrentDirectory = InstallDir;
