@@ -87,7 +87,7 @@ namespace Coral.Tests
             File.WriteAllText(settings, File.ReadAllText(settings).Replace("<Volume>80</Volume>", "<Volume>loud</Volume>"));
             form = Start("AdjustMic", 256);
             watcher.Stop();
-            form.GetType().GetMethod("CloseSettingsFile", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(form, null);
+            CloseSettingsFile(form);
             Assert.Contains("The microphone settings were corrupted and were reset.", messages);
             Assert.Equal("50", MicSetting("Volume"));
         }
@@ -219,9 +219,14 @@ namespace Coral.Tests
             form.ShowDialog();
             watcher.Stop();
             // The settings files stay held after the dialog, until the program exits
-            form.GetType().GetMethod("CloseSettingsFile", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(form, null);
+            CloseSettingsFile(form);
             if (failure != null)
                 throw new Exception("dialog script failed", failure);
+        }
+
+        private static void CloseSettingsFile(Form form)
+        {
+            form.GetType().GetMethod("CloseSettingsFile", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(form, null);
         }
 
         /// <summary>What a movie's ExternalInterface.call does; returns the answer's XML.</summary>

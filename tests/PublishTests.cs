@@ -117,6 +117,17 @@ namespace Coral.Tests
             global.Save(appData + "/coral-settings.xml");
         }
 
+        /// <summary>The publish settings' FTP output, to the local server's folder path.</summary>
+        private void PublishToFtp(FtpServer ftp, string path)
+        {
+            SetGlobal("OutputOptions/Ftp", "Y");
+            SetGlobal("OutputOptions/FtpHost", "127.0.0.1");
+            SetGlobal("OutputOptions/FtpPort", ftp.Port.ToString());
+            SetGlobal("OutputOptions/FtpUsername", "anonymous");
+            SetGlobal("OutputOptions/FtpPassword", "user@example.com");
+            SetGlobal("OutputOptions/FtpPath", path);
+        }
+
         /// <summary>What Program.Main does for args[3] = className: Globals from the arguments, then the class.</summary>
         private object Start(string className, int slideId)
         {
@@ -227,12 +238,7 @@ namespace Coral.Tests
             using (FtpServer ftp = new FtpServer())
             {
                 SetGlobal("OutputOptions/Zip", "Y");
-                SetGlobal("OutputOptions/Ftp", "Y");
-                SetGlobal("OutputOptions/FtpHost", "127.0.0.1");
-                SetGlobal("OutputOptions/FtpPort", ftp.Port.ToString());
-                SetGlobal("OutputOptions/FtpUsername", "anonymous");
-                SetGlobal("OutputOptions/FtpPassword", "user@example.com");
-                SetGlobal("OutputOptions/FtpPath", "pub");
+                PublishToFtp(ftp, "pub");
 
                 PublishToWeb web = (PublishToWeb)Start("Util.PublishToWeb", SlideId(1));
 
@@ -252,12 +258,7 @@ namespace Coral.Tests
         {
             using (FtpServer ftp = new FtpServer())
             {
-                SetGlobal("OutputOptions/Ftp", "Y");
-                SetGlobal("OutputOptions/FtpHost", "127.0.0.1");
-                SetGlobal("OutputOptions/FtpPort", ftp.Port.ToString());
-                SetGlobal("OutputOptions/FtpUsername", "anonymous");
-                SetGlobal("OutputOptions/FtpPassword", "user@example.com");
-                SetGlobal("OutputOptions/FtpPath", "pub/lms");
+                PublishToFtp(ftp, "pub/lms");
 
                 PublishToLMS lms = (PublishToLMS)Start("Util.PublishToLMS", SlideId(1));
 
