@@ -1,7 +1,7 @@
 #!/bin/bash
 # Stand-in for the Flex SDK's mxmlc compiler (not a compiler): checks that the MXML or ActionScript
-# input is well-formed and that every @Embed / [Embed] source exists, then writes a placeholder SWF holding the source
-# to the file named by -output. Errors go to stderr with a non-zero exit, like mxmlc.
+# input is well-formed and that every @Embed / [Embed] source exists, then writes a placeholder SWF that
+# holds the source to the file named by -output. Errors go to stderr with a non-zero exit, like mxmlc.
 # Usage: mxmlc.bat <file.mxml|file.as> [-output <file.swf>] [other mxmlc options, ignored]
 exec python3 - "$@" <<'PYTHON'
 import os, re, struct, sys
