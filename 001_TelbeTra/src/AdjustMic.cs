@@ -246,7 +246,7 @@ namespace TelbeTra
 
         protected override void Form_Closing(ref object sender, ref FormClosingEventArgs e)
         {
-            if (e.Cancel)
+            if (!e.Cancel)
                 IsCurrentScreen = false;
         }
 
