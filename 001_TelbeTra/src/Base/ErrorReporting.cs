@@ -230,12 +230,13 @@ namespace TelbeTra.Base
                 System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) +
                     sbs + Constants.PRODUCTNAME + sbs + "error_log.txt";
 
-            StreamWriter errLog = new StreamWriter(errFile, File.Exists(errFile));
+            using (StreamWriter errLog = new StreamWriter(errFile, File.Exists(errFile)))
+            {
 
+                errLog.Write(FormErrorMessage(ex));
 
-            errLog.Write(FormErrorMessage(ex));
-
-            errLog.Close();
+                errLog.Close();
+            }
 
 
             if (!File.Exists(errFile))
@@ -288,7 +289,8 @@ namespace TelbeTra.Base
                 {
                     strError += de.Key.ToString();
                     strError += "\t\t";
-                    strError += de.Value.ToString();
+                    strError += Convert.ToString(de.Value);
+                    strError += vbCrLf;
                 }
                 strError += vbCrLf + vbCrLf;
             }
