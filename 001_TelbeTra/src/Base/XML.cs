@@ -179,7 +179,7 @@ namespace TelbeTra.Base
 
         private void DeleteDataRow(DataRow drXML)
         {
-            drXML.Delete();
+            drXML.Table.Rows.Remove(drXML);
         }
 
         public bool RecordExists(string strTableName, string strKeyColumnName, string strKeyValue)
