@@ -71,7 +71,7 @@ namespace Coral.Tests
             {
                 failure = failure ?? new TimeoutException("Still open: " + string.Join(", ", Application.OpenForms.Cast<Form>()
                     .Select(f => f.Text + " " + f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f))));
-                foreach (Form f in Application.OpenForms.Cast<Form>().Reverse().ToList()) f.Dispose();
+                foreach (Form f in Application.OpenForms.Cast<Form>().Reverse().ToList()) f.DialogResult = DialogResult.Cancel;
             }), null, 30000, System.Threading.Timeout.Infinite))
                 form.ShowDialog();
             if (failure != null) throw new Exception("Dialog script failed", failure);

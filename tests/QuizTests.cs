@@ -85,6 +85,18 @@ namespace Coral.Tests
         }
 
         [Fact]
+        public void EditAddsTheExplanationThatAStoredQuizLacks()
+        {
+            DialogDriver d = new DialogDriver("<Quizzes>" + Quiz("257", "Old").Replace("<Explanation>Because</Explanation>", "") + "</Quizzes>");
+            Run(d.Start("InsertQuiz", 257), f =>
+            {
+                Call(f, "extShowXButton");
+                Call(f, "DoneClicked", "<P>New</P>", "2", "", new[] { "B" }, new[] { "A", "B" }, "false", "Because B.");
+            });
+            Assert.Equal("Because B.", QuizNode(d, "257").SelectSingleNode("Explanation").InnerText);
+        }
+
+        [Fact]
         public void ManageEditsMovesAndDeletesQuizzes()
         {
             DialogDriver d = new DialogDriver("<Quizzes>" + Quiz("256", "First") + Quiz("257", "Second") + Quiz("258", "Third") + "</Quizzes>");

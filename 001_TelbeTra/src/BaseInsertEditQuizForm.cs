@@ -341,7 +341,15 @@ namespace TelbeTra
             xmlnQuiz.SelectSingleNode("Question").InnerText = strQuestion;
             xmlnQuiz.SelectSingleNode("Image").InnerText = strImagePath;
             xmlnQuiz.SelectSingleNode("RandomAnswers").InnerText = strRandomizeAnswer;
-            xmlnQuiz.SelectSingleNode("Explanation").InnerText = strExplanation;
+            XmlNode xmlnExplanation = xmlnQuiz.SelectSingleNode("Explanation");
+            if (xmlnExplanation == null)
+            {
+                AttachSubNodeWithValue("Explanation", strExplanation, ref xmldoc, ref xmlnQuiz);
+            }
+            else
+            {
+                xmlnExplanation.InnerText = strExplanation;
+            }
             XmlNode xmlnAnswers = xmlnQuiz.SelectSingleNode("Answers");
             xmlnAnswers.RemoveAll();
             foreach (String t in strAnswers)
@@ -448,11 +456,6 @@ namespace TelbeTra
                 xmltw = new XmlTextWriter(strPublishPath, System.Text.Encoding.UTF8);
                 xmltw.Formatting = Formatting.Indented;
                 xmldoc.WriteTo(xmltw);
-            }
-            catch (Exception e)
-            {
-                ErrorMessage.Show(e);
-                return;
             }
             finally
             {

@@ -238,7 +238,7 @@ namespace TelbeTra
                 quiz.quizType = (Constants.QuizType)int.Parse(currentQuiz.SelectSingleNode("QuizType").InnerText);
                 quiz.content = currentQuiz.SelectSingleNode("Question").InnerText;         
                 quiz.image = currentQuiz.SelectSingleNode("Image").InnerText;
-                quiz.explanation = currentQuiz.SelectSingleNode("Explanation").InnerText;
+                quiz.explanation = currentQuiz.SelectSingleNode("Explanation")?.InnerText ?? "";
                 quiz.randomizeAnswers = currentQuiz.SelectSingleNode("RandomAnswers").InnerText;
                 quiz.choices = GetChildNodesAsArray(currentQuiz.SelectSingleNode("Choices"));
                 quiz.answers = GetChildNodesAsArray(currentQuiz.SelectSingleNode("Answers"));
@@ -288,6 +288,8 @@ namespace TelbeTra
                 nodeQuiz.SelectSingleNode("Image").InnerText = quiz.image;
                 nodeQuiz.SelectSingleNode("Question").InnerText = quiz.content;
                 nodeQuiz.SelectSingleNode("QuizType").InnerText = ((int)quiz.quizType).ToString();
+                if (nodeQuiz.SelectSingleNode("Explanation") == null)
+                    nodeQuiz.AppendChild(doc.CreateElement("Explanation"));
                 nodeQuiz.SelectSingleNode("Explanation").InnerText = quiz.explanation;
                 nodeQuiz.SelectSingleNode("RandomAnswers").InnerText = quiz.randomizeAnswers;
 
