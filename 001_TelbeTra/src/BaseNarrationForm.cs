@@ -455,7 +455,8 @@ namespace TelbeTra
                 if (HasPreviewLoaded) PreviewNarrationHandler.UnloadPreviewMedia(this);
 
                 //Back to normal powerpoint mode
-                pActivePresentation.SlideShowWindow.View.Exit();
+                try { pActivePresentation.SlideShowWindow.View.Exit(); }
+                catch (System.Runtime.InteropServices.COMException) { /* slide show window may already be closed */ }
 
                 pActivePresentation.SlideShowSettings.ShowType = LAST_SHOWTYPE;
                 if (bSetToRehearseTimingsMode)
