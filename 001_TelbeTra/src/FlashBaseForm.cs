@@ -226,8 +226,8 @@ namespace TelbeTra
 				this.filesRead.Add(this.strPlayerTemplatesFile);
 			}
 
-			// The files are opened before the language check, so they are held even when the
-			// constructor returns early below.
+			// The files are opened before the language check; the early return below releases
+			// them again.
 			LockSettingsFile();
 
 			// Returning here skips InitializeComponent, leaving axShockwaveFlash1 and proxy null.
@@ -235,6 +235,7 @@ namespace TelbeTra
 			{
 				// There was an error loading the language file, so don't continue with
 				// the initializing.
+				CloseSettingsFile();
 				return;
 			}
 
@@ -639,7 +640,7 @@ namespace TelbeTra
 					{
 						// Trim off any newlines, tabs, carriage returns, or weird extra feed characters.
 						return slideObj.Shapes.Title.TextFrame.TextRange.Text.Replace(
-								'\n', ' ').Replace('\t', ' ').Replace((char)11, ' ');
+								'\n', ' ').Replace('\r', ' ').Replace('\t', ' ').Replace((char)11, ' ');
 					}
 				}
 
