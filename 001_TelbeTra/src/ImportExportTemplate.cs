@@ -145,8 +145,7 @@ namespace TelbeTra
 
         /// <summary>
         /// Collects every file in the players 'images' folder, then the 'thumb' folder, into
-        /// filesImage and locks them; Directory.GetFiles throws if either folder is missing, and
-        /// that exception reaches the constructor.
+        /// filesImage and locks them; a folder that does not exist yet contributes no files.
         /// </summary>
         private bool GetAndLockImageFiles()
         {
@@ -157,13 +156,13 @@ namespace TelbeTra
             string strThumbnailDirectory = Constants.FILEPATH_PLAYER + fileDelim + "thumb";
 
             string strImagesDirectory = Constants.FILEPATH_PLAYER + fileDelim +  "images";
-                string[] images = Directory.GetFiles(strImagesDirectory);
+                string[] images = Directory.Exists(strImagesDirectory) ? Directory.GetFiles(strImagesDirectory) : new string[0];
                 foreach (string strFilePath in images)
                 {
                     this.filesImage.Add(strFilePath);
                 }
 
-            string[] thumbnails = Directory.GetFiles(strThumbnailDirectory);
+            string[] thumbnails = Directory.Exists(strThumbnailDirectory) ? Directory.GetFiles(strThumbnailDirectory) : new string[0];
             foreach (string strFilePath in thumbnails)
             {
                 this.filesImage.Add(strFilePath);
@@ -650,9 +649,11 @@ namespace TelbeTra
         private bool ImportXML(string aFilename, ref List<string> lThumbnailPaths, ref List<List<string>> lImagePaths)
         {
             XmlTextWriter xtw = null;
+            bool bBackupMade = false;
             try
             {
                 this.PrepRestore();
+                bBackupMade = true;
 
                 XmlDocument xmldocDestination = new XmlDocument();
                 XmlDocument xmldocImport = new XmlDocument();
@@ -694,6 +695,11 @@ namespace TelbeTra
                 if (xtw != null)
                 {
                     xtw.Close();
+                    RestoreXML();
+                }
+                if (bBackupMade)
+                {
+                    DeleteTempXML();
                 }
                 ErrorMessage.Show(e);
                 return false;
@@ -933,8 +939,7 @@ namespace TelbeTra
 
                         // If the original name already ends in '(digits)', numbering continues
                         // past that number: for an input ending in '(3)' the counter jumps from 1
-                        // to 4. The new name keeps the text up to one character before the last
-                        // '(' and appends '(4)'.
+                        // to 4. The new name keeps the text before the last '(' and appends '(4)'.
                         Regex regex = new Regex(@"\([\d]+?\)$");
                         if (regex.IsMatch(aName))
                         {
@@ -946,7 +951,7 @@ namespace TelbeTra
                                 occurenceCounter = matchedNum;
                                 occurenceCounter++;
                             }
-                            name = aName.Substring(0, aName.LastIndexOf('(') - 1) + "(" + occurenceCounter + ")";
+                            name = aName.Substring(0, aName.LastIndexOf('(')) + "(" + occurenceCounter + ")";
                         }
                         else
                         {
@@ -1253,6 +1258,8 @@ namespace TelbeTra
                 //zip
                 Process zipperProcess = GenerateZipperProcess(strRandomFolderPath, aFilepath);
                 zipperProcess.Start();
+                // Standard error is drained asynchronously so it cannot fill up either.
+                zipperProcess.BeginErrorReadLine();
                 // Reading stdout to the end before WaitForExit keeps the tool from blocking on a
                 // full output pipe.
                 zipperProcess.StandardOutput.ReadToEnd();

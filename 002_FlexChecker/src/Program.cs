@@ -67,9 +67,9 @@ namespace FlexChecker
                         extractFlex.StartInfo.UseShellExecute = false;
                         extractFlex.Start();
                         StreamReader outFlex = extractFlex.StandardOutput;
-                        StreamReader outFlexErr = extractFlex.StandardError;
+                        System.Threading.Tasks.Task<string> outFlexErr = extractFlex.StandardError.ReadToEndAsync();
                         sw.WriteLine("7za Output:\n" + outFlex.ReadToEnd());
-                        sw.WriteLine("7za Error:\n" + outFlexErr.ReadToEnd());
+                        sw.WriteLine("7za Error:\n" + outFlexErr.Result);
                         sw.WriteLine("Extract successful.");
                     }
                     else
