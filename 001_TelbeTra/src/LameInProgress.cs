@@ -144,7 +144,7 @@ namespace TelbeTra
 			{
 				// PadLeft on an empty string yields nTemp dots, so the suffix cycles ".", "..", up
 				// to "....." and back to ".".
-				lblMp3ConversionInProgress.Text = strProcessingWord + strFill.PadLeft(nTemp,'.');
+				this.Invoke((MethodInvoker)delegate { lblMp3ConversionInProgress.Text = strProcessingWord + strFill.PadLeft(nTemp,'.'); });
 				nTemp ++;
 				if(nTemp > 5)
 				{
@@ -153,19 +153,19 @@ namespace TelbeTra
 				System.Threading.Thread.Sleep(200);
 			}
 
-			progressBar1.Style = ProgressBarStyle.Continuous;
-			progressBar1.Value = 100;
+			this.Invoke((MethodInvoker)delegate { progressBar1.Style = ProgressBarStyle.Continuous; progressBar1.Value = 100; });
 
 			System.Threading.Thread.Sleep(500);
 
 			// Setting DialogResult ends a ShowDialog call with OK, which closes this dialog since
 			// it has no control box.
-			this.DialogResult = DialogResult.OK;
+			this.Invoke((MethodInvoker)delegate { this.DialogResult = DialogResult.OK; });
 		}
 
 		private void Lamify()
 		{
-
+			try
+			{
 			string strLamePath = BelmevelUtils.GetRegistryValue(Constants.REG_KEY_PATH);
 			// Trailing backslashes are trimmed so the join has a single separator, e.g. "C:\App\"
 			// becomes "C:\App" + separator + folder + separator + file name.
@@ -187,6 +187,7 @@ namespace TelbeTra
 				pConvertMp3.Start();
 
 				pConvertMp3.WaitForExit();
+				pConvertMp3.Dispose();
 				bIsDone=true;
 			}
 			else
@@ -203,10 +204,14 @@ namespace TelbeTra
 				pSetBitRate.Start();
 				System.Threading.Thread.Sleep(10);
 				pSetBitRate.WaitForExit();
+				pSetBitRate.Dispose();
 				bIsDone = true;
 			}
-
-			
+			}
+			catch (Exception)
+			{
+				bIsDone = true;
+			}
 		}
 	}
 }
