@@ -161,6 +161,7 @@ namespace TelbeTra
             strLastEditorData[0] = strCalloutData[0]; // Type for Editor 
             strLastEditorData[1] = BelmevelUtils.StripHTMLTags(strCalloutData[2]); // StripHTMLTags for Editor
             strLastEditorData[2] = objEditCallout.SlideWasDeleted().ToString();
+            objEditCallout.Dispose();
         }
 
         /// <summary>
@@ -294,6 +295,10 @@ namespace TelbeTra
                                 {
                                     if (strOrgData[3] == strEditor[3])
                                     {
+                                        if (strOrgData[1] != strEditor[1])
+                                        {
+                                            return DIRTY_FORM;
+                                        }
                                         if (strOrgData[4] != strEditor[4])
                                         {
                                             return DIRTY_FORM;
