@@ -166,7 +166,7 @@ namespace TelbeTra
         XML playersXML = new XML(playersFile);
         string thumbnailFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + Path.DirectorySeparatorChar + Constants.PRODUCTNAME
                + Path.DirectorySeparatorChar + Constants.PLAYERS_THUMBNAIL_FOLDER + Path.DirectorySeparatorChar;
-        foreach(string pid in playersToDelete)
+        foreach(string pid in playersToDelete ?? new List<string>())
         {
           playersXML.DeleteDataRow("player", "id", pid);
           try
