@@ -124,11 +124,13 @@ namespace TelbeTra.NarrationHandlers {
 						if (fiSyncDuration < 1000) {
 							MessageBox.Show(Globals.LANGUAGELOADER.GetMessageValue("NarrationTooShort"), Constants.PRODUCTNAME, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 							Recording.CloseAllFiles();
+							BelmevelUtils.ArrowCursor();
 							return false;
 						}
 					} catch {
 						MessageBox.Show(Globals.LANGUAGELOADER.GetMessageValue("NarrationTooShort"), Constants.PRODUCTNAME, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 						Recording.CloseAllFiles();
+						BelmevelUtils.ArrowCursor();
 						return false;
 					}
 				} finally {
@@ -139,6 +141,7 @@ namespace TelbeTra.NarrationHandlers {
 				if (accessWav && accesMp3 != false) {
 					try {
 						if (!CustomCopyFileFunction(fiMyFile, destFileName, slideWavPath, aSlideID)) {
+							BelmevelUtils.ArrowCursor();
 							return false;
 						}
 					} catch {
@@ -288,7 +291,7 @@ namespace TelbeTra.NarrationHandlers {
 					File.SetAttributes(strDestination, FileAttributes.Normal);
 				}
 				//destination file ended in a wav so we want to convert to mp3
-				if (strDestination.EndsWith(Constants.DOT_WAV_FILE_EXTENSION)) {
+				if (strDestination.EndsWith(Constants.DOT_WAV_FILE_EXTENSION, StringComparison.OrdinalIgnoreCase)) {
 					CreateMP3FileFromWav(aSlideID);
 				
 				}
