@@ -147,7 +147,7 @@ namespace TelbeTra.NarrationHandlers
 
         private float GetDefaultSlideDuration(int aSlideID)
         {
-            if ((GetAnimationCountOfOnMouseClickEffects(aSlideID) - 1) == 0)
+            if ((GetAnimationCountOfOnMouseClickEffects(aSlideID) - 1) <= 0)
             {
                 return GetDefaultSlideTime();
             }
