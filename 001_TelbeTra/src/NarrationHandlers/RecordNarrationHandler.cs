@@ -151,6 +151,9 @@ namespace TelbeTra.NarrationHandlers
                 lRecordInfo.SampleSize,
                 lRecordInfo.SamplingRate))
             {
+                frmParentForm.GoOffAir();
+                frmParentForm.LockSettingsFile();
+                BelmevelUtils.ArrowCursor();
                 return "Error";
             }
             frmParentForm.BeginRecording();
@@ -192,6 +195,9 @@ namespace TelbeTra.NarrationHandlers
             if (!Recording.StopRecording())
             {
                 frmParentForm.GoOffAir();
+                RevertSlideTimingTag(aSlideID);
+                RestoreSlideShow();
+                BelmevelUtils.ArrowCursor();
                 return false;
             }
 
@@ -206,14 +212,20 @@ namespace TelbeTra.NarrationHandlers
                     MessageBox.Show(Globals.LANGUAGELOADER.GetMessageValue("NarrationTooShort"), Constants.PRODUCTNAME, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     Recording.CloseAllFiles();
                     System.IO.File.Delete(lTempFullPath);
+                    RevertSlideTimingTag(aSlideID);
+                    RestoreSlideShow();
+                    BelmevelUtils.ArrowCursor();
                     return false;
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                MessageBox.Show(Globals.LANGUAGELOADER.GetMessageValue("NarrationTooShort"), Constants.PRODUCTNAME, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                MessageBox.Show(ex.Message, Constants.PRODUCTNAME, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Recording.CloseAllFiles();
                 System.IO.File.Delete(lTempFullPath);
+                RevertSlideTimingTag(aSlideID);
+                RestoreSlideShow();
+                BelmevelUtils.ArrowCursor();
                 return false;
             }
             finally
@@ -320,6 +332,7 @@ namespace TelbeTra.NarrationHandlers
             DialogResult dr = MessageBox.Show(Globals.LANGUAGELOADER.GetMessageValue("ConfirmDeleteNarration"), Constants.FULLPRODUCTNAME, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
             if (dr == DialogResult.No)
             {
+                BelmevelUtils.ArrowCursor();
                 return "NO";
             }
             if (lSlideFilesDir.Exists)
@@ -335,6 +348,7 @@ namespace TelbeTra.NarrationHandlers
                     }
                     catch
                     {
+                        BelmevelUtils.ArrowCursor();
                         return lMp3File.FullName;
                     }
                 }
@@ -347,12 +361,14 @@ namespace TelbeTra.NarrationHandlers
                     }
                     catch
                     {
+                        BelmevelUtils.ArrowCursor();
                         return lWavFile.FullName;
                     }
                 }
             }
             else
             {
+                BelmevelUtils.ArrowCursor();
                 return "OK";
             }
             BelmevelUtils.ArrowCursor();
