@@ -30,7 +30,7 @@ namespace TelbeTra.NarrationHandlers
             frmParentForm = aForm;
 
             TEMP_DIR = Path.GetTempPath().TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar + Constants.PRODUCTNAME + Path.DirectorySeparatorChar + "TEMP" + Path.DirectorySeparatorChar + Constants.PRODUCTNAME + "TemporaryNarration";
-            MAIN_DIR = pPresentation.Path.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar + pPresentation.Name.Substring(0, pPresentation.Name.LastIndexOf(".")) + "_coral_files" + Path.DirectorySeparatorChar + Constants.NARRATION_FOLDER_NAME;
+            MAIN_DIR = pPresentation.Path.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(pPresentation.Name) + "_coral_files" + Path.DirectorySeparatorChar + Constants.NARRATION_FOLDER_NAME;
         }
 
         public override Object Process()
@@ -321,6 +321,7 @@ namespace TelbeTra.NarrationHandlers
             if (sWavOrMP3File.Trim().Equals(""))
             {
                 frmParentForm.OutSyncScreen();
+                BelmevelUtils.ArrowCursor();
                 return "00:00";
             }
 
@@ -329,6 +330,7 @@ namespace TelbeTra.NarrationHandlers
             if (iDurationInMilliSeconds == -1)
             {
                 frmParentForm.OutSyncScreen();
+                BelmevelUtils.ArrowCursor();
                 return "00:00";
             }
 
