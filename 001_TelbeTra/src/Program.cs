@@ -93,7 +93,7 @@ namespace TelbeTra
                         nw.AssignHandle(new IntPtr(oPPTApp.HWND));
                         dlgRes = frmParent.ShowDialog(nw);
                     }
-                    catch (Exception) { }
+                    catch (Exception ex) { ErrorMessage.Show(ex); }
                     finally { nw.ReleaseHandle(); }
 
                     if (publish)
@@ -135,7 +135,7 @@ namespace TelbeTra
 
                         strNextFunctionToCall = (instance as PublishTo).strCallFunctionNext;
                     }
-                    catch (System.Reflection.TargetInvocationException) { }
+                    catch (System.Reflection.TargetInvocationException ex) { ErrorMessage.Show(ex.InnerException ?? ex); }
                 }
             }
 
