@@ -130,6 +130,7 @@ class Publisher {
         p.StartInfo.Arguments = String.Format(Constants.ZIP_TOOL_COMMAND_STRING, strZippedFilePath.Trim(), strDirectoryToZip.Trim());
         
         p.Start();
+        p.BeginErrorReadLine();
 
         p.StandardOutput.ReadToEnd();
 
@@ -279,7 +280,14 @@ class Publisher {
             request.Proxy = null;
             request.Method = WebRequestMethods.Ftp.UploadFile;
 
-            Stream requestStream = request.GetRequestStream();
+            Stream requestStream;
+            try {
+                requestStream = request.GetRequestStream();
+            }
+            catch (Exception) {
+                fs.Close();
+                throw;
+            }
             try {
 
                 //2. Upload the contents
@@ -315,7 +323,14 @@ class Publisher {
                         requestStream.Close();
                     }
                     finally {
-                        request.GetResponse().Close();
+                        try {
+                            request.GetResponse().Close();
+                        }
+                        catch (Exception) {
+                            if (didUpload) {
+                                throw;
+                            }
+                        }
                     }
                 }
             }
@@ -532,6 +547,7 @@ class Publisher {
             request.Credentials = new NetworkCredential(strMyUsername, strMyPassword);
             request.Method = WebRequestMethods.Ftp.ListDirectory;
             FtpWebResponse response = (FtpWebResponse)request.GetResponse();
+            response.Close();
         }
         catch (FTPException ftpEx) {
             return ftpEx;
