@@ -281,8 +281,9 @@ namespace ppt2swf
             compiler.StartInfo.RedirectStandardError = true;
             logger.Info("Compiling " + source);
             compiler.Start();
-            string errors = compiler.StandardError.ReadToEnd().Trim();
+            System.Threading.Tasks.Task<string> errorsRead = compiler.StandardError.ReadToEndAsync();
             string messages = compiler.StandardOutput.ReadToEnd().Trim();
+            string errors = errorsRead.Result.Trim();
             compiler.WaitForExit();
             if (compiler.ExitCode != 0)
             {

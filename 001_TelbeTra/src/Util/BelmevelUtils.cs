@@ -188,11 +188,14 @@ namespace TelbeTra.Util
 					return Base.Constants.DEFAULT_TIME_TARGET;
 				}
 			}
-			catch
+			catch (Exception e)
 			{
 				try
 				{
-					CreateSlideTimeTargetsFromScratch (aPres);
+					if (e is XmlException || e is FileNotFoundException)
+					{
+						CreateSlideTimeTargetsFromScratch (aPres);
+					}
 				}
 				catch {}
 				
@@ -248,8 +251,10 @@ namespace TelbeTra.Util
 				xmldoc.WriteTo(xmlTextWriter);
 				xmlTextWriter.Flush();
 			}
-			catch
+			catch (Exception e)
 			{
+				logger.Error("Could not save slide time target for slide " + aSlideID, e);
+				throw;
 			}
 			finally
 			{
@@ -330,6 +335,10 @@ namespace TelbeTra.Util
 				}
 				catch(Exception e)
 				{
+					if (!key.Equals(Base.Constants.REG_KEY_LANG))
+					{
+						return "";
+					}
 					RegistryKey restricted = GetRegistryKeyWithWriteAccess("currentuser");
 					restricted.SetValue(Base.Constants.REG_KEY_LANG, "en");
 					a = "en";
@@ -870,10 +879,16 @@ namespace TelbeTra.Util
                 StreamReader cOut = compileProcess.StandardOutput;
                 StreamReader cError = compileProcess.StandardError;
 
-                compileProcess.WaitForExit();
+                string errorText = null;
+                System.Threading.Thread errorThread = new System.Threading.Thread(new System.Threading.ThreadStart(delegate() { errorText = cError.ReadToEnd(); }));
+                errorThread.Start();
 
                 compileOutput = cOut.ReadToEnd().Trim();
-                compileError = cError.ReadToEnd().Trim();
+                errorThread.Join();
+
+                compileProcess.WaitForExit();
+
+                compileError = (errorText == null ? "" : errorText).Trim();
 
                 compileMessages = compileOutput + "\n" + compileError;
 
@@ -1059,6 +1074,8 @@ namespace TelbeTra.Util
                         File.Delete(strFile);
                     }
                     catch (Exception exc){
+                        logger.Error("Could not delete " + strFile, exc);
+                        throw;
                     }
                 }
             }
