@@ -152,7 +152,7 @@ namespace TelbeTra.Util
                         nw.AssignHandle(new IntPtr(oPPT.HWND));
                         try
                         {
-                            DialogResult dlgResult = MessageBox.Show(string.Format(Globals.LANGUAGELOADER.GetMessageValue("PromptPublishCompletion"), strOutputDirectory), Constants.FULLPRODUCTNAME, MessageBoxButtons.YesNo);
+                            DialogResult dlgResult = MessageBox.Show(BelmevelUtils.MessageBoxOwner(nw), string.Format(Globals.LANGUAGELOADER.GetMessageValue("PromptPublishCompletion"), strOutputDirectory), Constants.FULLPRODUCTNAME, MessageBoxButtons.YesNo);
                             if (dlgResult == DialogResult.Yes)
                             {
                                 System.Diagnostics.Process.Start(strOutputDirectory);
