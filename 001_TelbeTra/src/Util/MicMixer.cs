@@ -25,6 +25,14 @@ namespace TelbeTra.Util {
         }
 
         /// <summary>
+        /// Releases the mixer handle
+        /// </summary>
+        ~MicMixer() {
+            if (mHMixer != IntPtr.Zero)
+                mixerClose(mHMixer);
+        }
+
+        /// <summary>
         /// Sets mic as input device
         /// </summary>
         public void SetMicAsInput() {
@@ -74,7 +82,8 @@ namespace TelbeTra.Util {
             if (mmResult != MMErrors.MMSYSERR_NOERROR)
                 throw new MicException(GetErrorDescription(mmResult));
 
-            controls = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(MIXERCONTROL)) * (int)mxl.cConnections);
+            controls = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(MIXERCONTROL)) * (int)this.mixWaveIn.mCControls);
+            try {
             mxlc = new MIXERLINECONTROLS();
             mxlc.cbStruct = (uint)Marshal.SizeOf(mxlc);
             mxlc.dwLineID = this.mixWaveIn.mId;
@@ -105,6 +114,9 @@ namespace TelbeTra.Util {
                 }
             }
             throw new MicException("Recording control must have a MUX control");
+            } finally {
+                Marshal.FreeHGlobal(controls);
+            }
         }
         #endregion
 
@@ -128,14 +140,15 @@ namespace TelbeTra.Util {
             dwDefaultChannelNumber = this.mixlineMic.mChannels;
             //If Mono sound card, then the channels will be either 1(mono) or 2(stereo)
             //but, the mic is of course mono! so we do have to use 2 for stereo privided by the flag
-            if ((this.mixlineMic.mFlag & 0x00000001) != 0)
+            if ((this.mixcontMicVolume.mControlFlag & MIXERCONTROL_CONTROLFLAG.UNIFORM) != 0)
                 dwDefaultChannelNumber = 1;
 
             controlDetails = Marshal.AllocHGlobal((int)(dwDefaultChannelNumber * Marshal.SizeOf(typeof(MIXERCONTROLDETAILS_UNSIGNED))));
+            try {
             mxcd = new MIXERCONTROLDETAILS();
             mxcd.cbStruct = (uint)Marshal.SizeOf(mxcd);
             mxcd.dwControlID = this.mixcontMicVolume.mControlId;
-            mxcd.cChannels = this.mixlineMic.mChannels;
+            mxcd.cChannels = dwDefaultChannelNumber;
             mxcd.hwndOwner = IntPtr.Zero;
             mxcd.cbDetails = (uint)Marshal.SizeOf(typeof(MIXERCONTROLDETAILS_UNSIGNED));
             mxcd.paDetails = controlDetails;
@@ -159,6 +172,9 @@ namespace TelbeTra.Util {
             mmResult = (MMErrors)mixerSetControlDetails(this.mHMixer, ref mxcd, MIXER_SETCONTROLDETAILSFLAG.VALUE);
             if (mmResult != MMErrors.MMSYSERR_NOERROR)
                 throw new MicException(GetErrorDescription(mmResult));
+            } finally {
+                Marshal.FreeHGlobal(controlDetails);
+            }
         }
         #endregion
 
@@ -316,6 +332,7 @@ namespace TelbeTra.Util {
                 throw new MicException("The mic should have a volume control");
 
             pmxctrl = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(MIXERCONTROL)) * (int)mixlineMic.mCControls);
+            try {
             mxlc = new MIXERLINECONTROLS();
             mxlc.cbStruct = (uint)Marshal.SizeOf(mxlc);
             mxlc.dwLineID = mixlineMic.mId;
@@ -347,6 +364,9 @@ namespace TelbeTra.Util {
                 }
             }
             throw new MicException("The mic should have a volume control");
+            } finally {
+                Marshal.FreeHGlobal(pmxctrl);
+            }
         }
         #endregion
 
