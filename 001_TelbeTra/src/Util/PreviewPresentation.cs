@@ -44,10 +44,6 @@ namespace TelbeTra.Util
                     {
                         this.performPreviewPresentationPublish(nw2);
                     }
-                    catch (DirectoryNotFoundException)
-                    {
-                        //ignore
-                    }
                     catch (Exception e)
                     {
                         ErrorMessage.Show(e);

@@ -36,8 +36,9 @@ namespace TelbeTra.Util
                     {
                         performPreviewSlidePublish(nw);
                     }
-                    catch (DirectoryNotFoundException)
+                    catch (DirectoryNotFoundException dx)
                     {
+                        TelbeTra.Base.ErrorMessage.Show(dx);
                     }
                     catch (ThreadAbortException)
                     {
