@@ -14,7 +14,7 @@ namespace TelbeTra.Util {
         }
         public static Thread MonitorHandle(IntPtr ptrWindowHandleToMonitor, MonitorMethodCallBack delMethodToCallWhenClosed, bool bCloseOtherProcesses) {
             Thread t = new Thread(delegate() {
-                    int iProcessId = 0;
+                    int iProcessId = -1;
                     bool bWindowHandleFound = false;
                     try {
                         try {
@@ -144,6 +144,7 @@ namespace TelbeTra.Util {
                     }
                     try {
                         Process pTest = Process.GetProcessById(iProcessId);
+                        pTest.Dispose();
                         try { //update slide display
                             if (!PptConverter.AllSlidesDone && PptConverter.TotalSlides != 0) {
                                 frmPublishInProgress.GetSingleton().updateSlideCount(PptConverter.CurrSlide, PptConverter.TotalSlides);
