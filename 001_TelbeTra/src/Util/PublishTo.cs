@@ -41,6 +41,7 @@ namespace TelbeTra.Util
         }
 
         private Thread thrPublisher;
+        private readonly object objPublisherLock = new object();
         string publishLoc = null;
 
         public PublishTo(string loc,bool bCheckForMaxView)
@@ -95,9 +96,11 @@ namespace TelbeTra.Util
                     try
                     {
                         frmProgress.ShowDialog(nw);
-                        if (frmProgress.bCancelPublish == true && thrPublisher != null && thrPublisher.IsAlive == true)
+                        Thread thrToAbort;
+                        lock (objPublisherLock) { thrToAbort = thrPublisher; }
+                        if (frmProgress.bCancelPublish == true && thrToAbort != null && thrToAbort.IsAlive == true)
                         {
-                            thrPublisher.Abort();
+                            thrToAbort.Abort();
                         }
                     }
                     catch (ThreadAbortException)
@@ -156,9 +159,12 @@ namespace TelbeTra.Util
                 }
                 publishWizard.CloseSettingsFile();
                 thrPublishProgress.Start();
-                thrPublisher = publishWizard.DoPublish(strPublishMode, strOutput, false, false,nw);
-                if (thrPublisher != null)
-                    thrPublisher.Join();
+                Thread thrStarted = publishWizard.DoPublish(strPublishMode, strOutput, false, false,nw);
+                lock (objPublisherLock) { thrPublisher = thrStarted; }
+                if (frmProgress.bCancelPublish == true && thrStarted != null && thrStarted.IsAlive == true)
+                    thrStarted.Abort();
+                if (thrStarted != null)
+                    thrStarted.Join();
             }
             catch (Exception exPublish)
             {
@@ -175,9 +181,10 @@ namespace TelbeTra.Util
 
                 publishWizard = null;
 
-                if (thrPublisher != null && thrPublisher.IsAlive == true)
-                    thrPublisher.Abort();
-                thrPublisher = null;
+                Thread thrRemaining;
+                lock (objPublisherLock) { thrRemaining = thrPublisher; thrPublisher = null; }
+                if (thrRemaining != null && thrRemaining.IsAlive == true)
+                    thrRemaining.Abort();
             }
         }
 
