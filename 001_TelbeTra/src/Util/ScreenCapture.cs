@@ -29,6 +29,7 @@ namespace TelbeTra.Util
                 g.DrawImage(imgData, 0, 0, destSize.Width, destSize.Height);
             }
 
+            imgData.Dispose();
             return imgDataScaled;
         }
 
