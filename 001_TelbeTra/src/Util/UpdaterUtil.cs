@@ -161,7 +161,7 @@ public class UpdaterUtil
             }
 
             //if it is YES, then that is the version we have to update to
-            if (maxVersion.CompareTo(currentVersion) >= 0 && minVersion.CompareTo(currentVersion) <= 0) {
+            if (CompareVersions(maxVersion, currentVersion) >= 0 && CompareVersions(minVersion, currentVersion) <= 0) {
                 
                 // get the attribute collection
                 XmlAttributeCollection attrs = versionNode.Attributes;
@@ -185,6 +185,21 @@ public class UpdaterUtil
         return currentVersion;
     }
     
+    private static int CompareVersions(String a, String b)
+    {
+        String[] pa = a.Split('.');
+        String[] pb = b.Split('.');
+        for (int i = 0; i < Math.Max(pa.Length, pb.Length); i++)
+        {
+            String sa = i < pa.Length ? pa[i] : "0";
+            String sb = i < pb.Length ? pb[i] : "0";
+            long na, nb;
+            int c = (long.TryParse(sa, out na) && long.TryParse(sb, out nb)) ? na.CompareTo(nb) : sa.CompareTo(sb);
+            if (c != 0) return c;
+        }
+        return 0;
+    }
+
     public static void doUpdate(String targetVersion)
     {
         OperatingSystem os = System.Environment.OSVersion;
