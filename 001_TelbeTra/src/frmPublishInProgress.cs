@@ -310,10 +310,10 @@ namespace TelbeTra
             if (e.KeyCode == Keys.F4 &&
                 e.Alt)
             {
-                this.btnCancel_Click(sender, new System.EventArgs());
                 // If the user answers No, no close has happened yet, so this flag makes
                 // FormClosing cancel the system close that Alt+F4 triggers next.
                 bAltF4WasPressed = true;
+                this.btnCancel_Click(sender, new System.EventArgs());
             }
         }
 
@@ -348,7 +348,10 @@ namespace TelbeTra
             {
                 // Any exception is ignored, including the one thrown when thrProcMon is null
                 // because Load never ran.
-                thrProcMon.CancelAsync();
+                if (!e.Cancel)
+                {
+                    thrProcMon.CancelAsync();
+                }
             }
             catch (System.Exception)
             {
