@@ -220,7 +220,7 @@ namespace TelbeTra
 						foreach (char c in Path.GetInvalidFileNameChars())
 						{
 							// Can't use DirectorySeparatorChar cause it's a "\" and that's what we shave off :/
-							if (c != Path.DirectorySeparatorChar)
+							if (c != Path.DirectorySeparatorChar && c != Path.AltDirectorySeparatorChar)
 							{
 								if (strDirToValidate.IndexOf(c) >= 0)
 								{	
@@ -366,6 +366,7 @@ namespace TelbeTra
 			{
 				txtNewLocation.Text = fbdBrowse.SelectedPath;
 			}
+			fbdBrowse.Dispose();
 		}
 
 		private void saveFileDialog1_FileOk(object sender, System.ComponentModel.CancelEventArgs e)
