@@ -96,7 +96,7 @@ namespace FlexChecker
                 }
                 catch (Exception e)
                 {
-                    sw.WriteLine("Error while extracting/copying Flex:\n" + e.Message + "\n" + e.StackTrace, "Coral Error");
+                    sw.WriteLine("Error while extracting/copying Flex:\n" + e.Message + "\n" + e.StackTrace);
                 }
                 finally
                 {
@@ -141,7 +141,8 @@ namespace FlexChecker
                 }
                 catch (System.Exception e)
                 {
-                    sw.WriteLine("Can't find key " + subKeys[i] + " " + e.Message);
+                    if (sw != null)
+                        sw.WriteLine("Can't find key " + subKeys[i] + " " + e.Message);
                     keyExists = false;
                     break;
                 }
@@ -168,7 +169,8 @@ namespace FlexChecker
                 }
                 catch (System.Exception e)
                 {
-                    sw.WriteLine("Can't find key " + subKeys[i] + " " + e.Message);
+                    if (sw != null)
+                        sw.WriteLine("Can't find key " + subKeys[i] + " " + e.Message);
                     keyExists = false;
                     break;
                 }
