@@ -823,7 +823,8 @@ namespace DravaNo
             string strPlayerLanguage = null;
             XmlNamespaceManager NsMgr = new XmlNamespaceManager(xmlPlayers.NameTable);
             XmlNode selectedPlayerNode = xmlPlayers.SelectSingleNode("//player[@id='" + templateID + "']", NsMgr);
-            strPlayerLanguage = selectedPlayerNode["labels"].Attributes["lang"].Value;
+            if (selectedPlayerNode != null && selectedPlayerNode["labels"] != null && selectedPlayerNode["labels"].Attributes["lang"] != null)
+                strPlayerLanguage = selectedPlayerNode["labels"].Attributes["lang"].Value;
 
 
            if (String.IsNullOrEmpty(strPlayerLanguage))
