@@ -40,9 +40,10 @@ namespace DravaNo
             try
             {
                 win.AssignHandle((IntPtr)_applicationObject.HWND);
-                TelbeTra.DummyForm df = new TelbeTra.DummyForm();
-
-                df.ShowDialog();
+                using (TelbeTra.DummyForm df = new TelbeTra.DummyForm())
+                {
+                    df.ShowDialog();
+                }
             }
             finally
             {
@@ -276,7 +277,25 @@ namespace DravaNo
                                 return false;
 
                             // Then go ahead and check it out.
-                            bPublishXmlValidateForC = CheckPublishXML(strRandomPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar + _strPublishXMLFileName);
+                            try
+                            {
+                                bPublishXmlValidateForC = CheckPublishXML(strRandomPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar + _strPublishXMLFileName);
+                            }
+                            finally
+                            {
+                                if (!bPublishXmlValidateForC)
+                                {
+                                    try
+                                    {
+                                        if (Directory.Exists(strRandomPath))
+                                            Directory.Delete(strRandomPath, true);
+                                    }
+                                    catch (Exception cleanupEx)
+                                    {
+                                        logger.Error(cleanupEx);
+                                    }
+                                }
+                            }
                         }
                         else
                         {
