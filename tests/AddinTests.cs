@@ -214,6 +214,22 @@ namespace Coral.Tests
         }
 
         [Fact]
+        public void ImportNarration_OnASlideWithANarration_AsksBeforeOverwriting()
+        {
+            Host host = NewHost();
+            Presentation pres = MakePresentation(host, "Lesson.ppt");
+            host.Load();
+            host.Run(delegate { Call(host, "CheckBelmevelFilesExistence", pres); });
+            host.Run(delegate { pres.Slides[1].Select(); });
+            string narration = Path.Combine(dir, "Lesson_coral_files", "narration");
+            Directory.CreateDirectory(narration);
+            File.WriteAllText(Path.Combine(narration, "slide" + pres.Slides[1].SlideID.ToString("D5") + ".mp3"), "");
+
+            host.Answer = System.Windows.Forms.DialogResult.No;
+            host.Run(delegate { Assert.False((bool)Call(host, "CheckIfNoNarrationExistsOrUserWillOverwrite")); });
+        }
+
+        [Fact]
         public void SwitchingMode_WritesUserMode()
         {
             Host host = NewHost();

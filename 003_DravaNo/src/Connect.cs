@@ -370,7 +370,10 @@ namespace DravaNo
                             Directory.CreateDirectory(source);
                             Thread.Sleep(500);
                         }
-                        RestoreFiles(dest, TEMP_DIR);
+                        if (Directory.Exists(dest))
+                        {
+                            RestoreFiles(dest, TEMP_DIR);
+                        }
                         RestoreFiles(TEMP_DIR, source);
                         if (DEST_DIR_EXISTS)
                         {
@@ -533,10 +536,16 @@ namespace DravaNo
             xmlPresID.InnerText = strRandomNumber;
 
             XmlTextWriter xmlWriter = new XmlTextWriter(aPath, Encoding.UTF8);
-            xmlWriter.Formatting = System.Xml.Formatting.Indented;
-            xmlDoc.WriteTo(xmlWriter);
-            xmlWriter.Flush();
-            xmlWriter.Close();
+            try
+            {
+                xmlWriter.Formatting = System.Xml.Formatting.Indented;
+                xmlDoc.WriteTo(xmlWriter);
+                xmlWriter.Flush();
+            }
+            finally
+            {
+                xmlWriter.Close();
+            }
         }
 
         /// <summary>
@@ -571,6 +580,10 @@ namespace DravaNo
                 {
                     return (false);
                 }
+                if (iCurrentVNo > iParVNo)
+                {
+                    return (true);
+                }
             }
             return (true);
         }
@@ -595,7 +608,7 @@ namespace DravaNo
         /// </summary>
         private String GetSlideNumberWithPaddedZeroes()
         {
-            int noOfZeroes = _intSelectedSlideID.ToString().Length - 5;
+            int noOfZeroes = 5 - _intSelectedSlideID.ToString().Length;
             
             StringBuilder builder = new StringBuilder();
             for (int i = 0; i < noOfZeroes; i++)
