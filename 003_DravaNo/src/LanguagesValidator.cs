@@ -35,7 +35,9 @@ namespace DravaNo
         {           
             Assembly assembly = Assembly.GetExecutingAssembly();
             XmlReader rdrXmlGlobal = null;
-            XmlReader rdrGlobalXmlSchema = XmlReader.Create(assembly.GetManifestResourceStream(strLanguagesSchemaStreamName));
+            XmlReaderSettings settingsSchemaReader = new XmlReaderSettings();
+            settingsSchemaReader.CloseInput = true;
+            XmlReader rdrGlobalXmlSchema = XmlReader.Create(assembly.GetManifestResourceStream(strLanguagesSchemaStreamName), settingsSchemaReader);
             if (File.Exists(this.strDocument))
             {
                 try
@@ -88,6 +90,7 @@ namespace DravaNo
             }
             else
             {
+                rdrGlobalXmlSchema.Close();
                 return HandleMissing();
             }
         }
@@ -100,6 +103,8 @@ namespace DravaNo
             byte[] barrRawXMLContent = new byte[rawXML.Length];
             rawXML.Read(barrRawXMLContent, 0, (int)rawXML.Length);
             BufferedStream buffStrm = new BufferedStream(rawXML);
+            buffStrm.Close();
+            rawXML.Close();
             UTF8Encoding encodng = new UTF8Encoding();
             return encodng.GetString(barrRawXMLContent);
         }
