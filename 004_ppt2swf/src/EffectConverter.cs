@@ -384,6 +384,7 @@ namespace ppt2swf {
                                 // get duration of the sound
                                 double duration = flashEffect.GetDuration();
 
+                                maxSoundDuration = Math.Max(maxSoundDuration, duration);
                                 double maxSoundDurationAllSlides = maxSoundDuration;
                             } catch (Exception ex) {
                             	logger.Info("Cannot get media duration");
