@@ -32,10 +32,15 @@ namespace ppt2swf {
 			zipper.StartInfo.RedirectStandardError = true;
 			zipper.StartInfo.Arguments = String.Format(Constants.ZIP_TOOL_COMMAND_STRING, zipFile.Trim(), strDirectoryToZip.Trim());
 			logger.Debug("Zip Args: " + zipper.StartInfo.Arguments);
+			zipper.ErrorDataReceived += delegate(object sender, DataReceivedEventArgs e) {
+				if (e.Data != null) logger.Debug("Zipper Error: " + e.Data);
+			};
 			zipper.Start();
+			zipper.BeginErrorReadLine();
 			StreamReader output = zipper.StandardOutput;
 			logger.Debug("Zipper Output: " + output.ReadToEnd());
 			zipper.WaitForExit();
+			zipper.Close();
 			logger.Debug("Zip output file: " + zipFile);
 			return zipFile;
 		}
