@@ -30,7 +30,7 @@ namespace ppt2swf.arc
 
         public Box Union(Box otherBox)
         {
-            if (this.Top < 0)
+            if (this.Width < 0 && this.Height < 0)
             {
                 return new Box(otherBox.Left, otherBox.Top, otherBox.Width, otherBox.Height);
             }
