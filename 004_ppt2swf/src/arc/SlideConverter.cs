@@ -274,6 +274,7 @@ namespace ppt2swf.arc
         {
             string imgName = Convert.ToString(slide.SlideID) + "_bg.jpg";
             string filepath = outDir + "\\" + imgName;
+            List<Shape> hiddenMasterShapes = new List<Shape>();
             //Work off duplicate slide
             try
             {    
@@ -294,6 +295,7 @@ namespace ppt2swf.arc
                         if (s.Visible == Microsoft.Office.Core.MsoTriState.msoTrue)
                         {
                             s.Visible = Microsoft.Office.Core.MsoTriState.msoFalse;
+                            hiddenMasterShapes.Add(s);
                         }
                     }
                 }
@@ -312,7 +314,7 @@ namespace ppt2swf.arc
             }
             finally
             {
-                foreach (Microsoft.Office.Interop.PowerPoint.Shape s in masterShapes)
+                foreach (Microsoft.Office.Interop.PowerPoint.Shape s in hiddenMasterShapes)
                 {
                     s.Visible = Microsoft.Office.Core.MsoTriState.msoTrue;
                 }
@@ -375,8 +377,7 @@ namespace ppt2swf.arc
                 {
                     // Rough estimate of the mp3 duration based on its size.
                     long fileSize = new FileInfo(slideNarrationPathFile).Length;
-                    duration = (int)Math.Ceiling(fileSize / (double)bitrate / 128);
-                    duration = 0;
+                    duration = (int)Math.Ceiling(fileSize / (double)bitrate / 128 * 1000);
                 }
 
                 Shape mediaShape = slide.Shapes.AddMediaObject(slideNarrationPathFile, 0, 0, 0, 0);
