@@ -98,11 +98,11 @@ namespace ppt2swf.arc.shapes
                                 {
                                     duplicatedShape.TextFrame.TextRange.InsertDateTime(slide.HeadersFooters.DateAndTime.Format, Microsoft.Office.Core.MsoTriState.msoTrue);
                                     text = duplicatedShape.TextFrame.TextRange.Text;
-                                    duplicatedShape.TextFrame.TextRange.Text = Regex.Replace(shape.TextFrame.TextRange.Text, BRACKET, text);
+                                    duplicatedShape.TextFrame.TextRange.Text = Regex.Replace(shape.TextFrame.TextRange.Text, BRACKET, text.Replace("$", "$$"));
                                 }
                                 else
                                 {
-                                    duplicatedShape.TextFrame.TextRange.Text = Regex.Replace(shape.TextFrame.TextRange.Text, BRACKET, slide.HeadersFooters.DateAndTime.Text);
+                                    duplicatedShape.TextFrame.TextRange.Text = Regex.Replace(shape.TextFrame.TextRange.Text, BRACKET, slide.HeadersFooters.DateAndTime.Text.Replace("$", "$$"));
                                 }
 
                                 return Wrap(duplicatedShape);
@@ -125,7 +125,7 @@ namespace ppt2swf.arc.shapes
                                 duplicatedShape = shape.Duplicate()[1];
                                 duplicatedShape.Left = shape.Left;
                                 duplicatedShape.Top = shape.Top;
-                                duplicatedShape.TextFrame.TextRange.Text = Regex.Replace(shape.TextFrame.TextRange.Text, BRACKET, slide.HeadersFooters.Footer.Text);
+                                duplicatedShape.TextFrame.TextRange.Text = Regex.Replace(shape.TextFrame.TextRange.Text, BRACKET, slide.HeadersFooters.Footer.Text.Replace("$", "$$"));
                                 return Wrap(duplicatedShape);
                             }
                             break;
