@@ -94,7 +94,7 @@ namespace ppt2swf.effects {
                     writer.WriteEndElement();
 				}
 				// both values need to exist and they need to be different
-				else if (lastAp != null && lastAp.Value != ap.Value) {
+				else if (lastAp != null && !object.Equals(lastAp.Value, ap.Value)) {
 					string startValue = GetValue(lastAp.Value, name);
                     string endValue = GetValue(ap.Value, name);
 					writer.WriteStartElement("AnimateProperty", "http://www.adobe.com/2006/mxml");
@@ -145,7 +145,7 @@ namespace ppt2swf.effects {
 						}
 					}
 					// If the path part doesn't include a # sign then we need multiple it by target.width
-					if (pathPart.ToString().IndexOf("#") < 0) {
+					if (pathPart.Length > 0 && pathPart.ToString().IndexOf("#") < 0) {
 						valueBuilder.Append("(");
 						valueBuilder.Append(pathPart.ToString());
 						if (propName == "x") {
