@@ -57,7 +57,7 @@ namespace ppt2swf {
         {
             get
             {
-                  return Math.Round(Math.Max(this.totalDuration, maxSoundDuration)*1000, 2).ToString();
+                  return XmlConvert.ToString(Math.Round(Math.Max(this.totalDuration, maxSoundDuration)*1000, 2));
             }
         }
 

@@ -31,7 +31,7 @@ namespace ppt2swf.effects{
                 AddAfterEffect();
                 writer.WriteStartElement("Parallel",mxmlns);
                 writer.WriteAttributeString("effectStart",shapeId+".visible=true");
-                writer.WriteAttributeString("duration",Convert.ToString(effect.Timing.Duration*1000));
+                writer.WriteAttributeString("duration",XmlConvert.ToString(effect.Timing.Duration*1000));
                 writer.WriteStartElement("Move",mxmlns);
                 writer.WriteAttributeString("yBy",XmlConvert.ToString(distance));
                 writer.WriteEndElement();
@@ -57,7 +57,7 @@ namespace ppt2swf.effects{
                 writer.WriteStartElement("Parallel",mxmlns);
                 writer.WriteStartElement("ContinuousVisibility","coral.effects.*");
                 writer.WriteAttributeString("target","{"+shapeId+"}");
-                writer.WriteAttributeString("duration",Convert.ToString(effect.Timing.Duration*1000-1));
+                writer.WriteAttributeString("duration",XmlConvert.ToString(effect.Timing.Duration*1000-1));
                 writer.WriteEndElement();
                 writer.WriteStartElement("Sequence",mxmlns);
                 writer.WriteAttributeString("target","{"+shapeId+"}");
@@ -71,7 +71,7 @@ namespace ppt2swf.effects{
                 writer.WriteEndElement();
                 writer.WriteStartElement("Parallel",mxmlns);
                 writer.WriteAttributeString("effectStart",shapeId+".visible=true");
-                writer.WriteAttributeString("duration",Convert.ToString(effect.Timing.Duration*1000));
+                writer.WriteAttributeString("duration",XmlConvert.ToString(effect.Timing.Duration*1000));
                 writer.WriteStartElement("Move",mxmlns);
                 writer.WriteAttributeString("yBy",XmlConvert.ToString(distance));
                 writer.WriteEndElement();

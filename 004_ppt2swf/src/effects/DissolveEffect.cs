@@ -25,7 +25,7 @@ namespace ppt2swf.effects
 			writer.WriteAttributeString("target", "{" + id + "}");
 			writer.WriteAttributeString("effectStart", id + ".visible=true");
 			// Seconds become milliseconds, so 0.5 is written as 500.
-			writer.WriteAttributeString("duration", Convert.ToString(effect.Timing.Duration * 1000));
+			writer.WriteAttributeString("duration", XmlConvert.ToString(effect.Timing.Duration * 1000));
 
 			writer.WriteEndElement();
 		}

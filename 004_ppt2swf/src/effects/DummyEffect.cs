@@ -20,7 +20,7 @@ namespace ppt2swf.effects
 		{
 			writer.WriteStartElement("Pause", "http://www.adobe.com/2006/mxml");
 			// The duration is written in milliseconds, so a 2-second pause becomes 2000.
-			writer.WriteAttributeString("duration", Convert.ToString(GetDuration() * 1000));
+			writer.WriteAttributeString("duration", XmlConvert.ToString(GetDuration() * 1000));
 			writer.WriteEndElement();
 		}
 

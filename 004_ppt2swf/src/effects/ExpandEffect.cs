@@ -28,14 +28,14 @@ namespace ppt2swf.effects
 					AddAfterEffect();
 
 					writer.WriteStartElement("Fade", "http://www.adobe.com/2006/mxml");
-					writer.WriteAttributeString("duration", Convert.ToString(effect.Timing.Duration * 1000));
+					writer.WriteAttributeString("duration", XmlConvert.ToString(effect.Timing.Duration * 1000));
 					writer.WriteAttributeString("alphaFrom", "1");
 					writer.WriteAttributeString("alphaTo", "0");
 					writer.WriteAttributeString("target", "{" + shapeId + "}");
 					writer.WriteEndElement();
 
 					writer.WriteStartElement("Scaler", "coral.effects.*");
-					writer.WriteAttributeString("duration", Convert.ToString(effect.Timing.Duration * 1000));
+					writer.WriteAttributeString("duration", XmlConvert.ToString(effect.Timing.Duration * 1000));
 					writer.WriteAttributeString("xScaleBy", "50");
 					writer.WriteAttributeString("target", "{" + shapeId + "}");
 					writer.WriteEndElement();
@@ -78,12 +78,12 @@ namespace ppt2swf.effects
 				writer.WriteAttributeString("effectStart", shapeId + ".visible=true");
 
 				writer.WriteStartElement("Fade", "http://www.adobe.com/2006/mxml");
-				writer.WriteAttributeString("duration", Convert.ToString(effect.Timing.Duration * 1000));
+				writer.WriteAttributeString("duration", XmlConvert.ToString(effect.Timing.Duration * 1000));
 				writer.WriteAttributeString("target", "{" + shapeId + "}");
 				writer.WriteEndElement();
 
 				writer.WriteStartElement("Scaler", "coral.effects.*");
-				writer.WriteAttributeString("duration", Convert.ToString(effect.Timing.Duration * 1000));
+				writer.WriteAttributeString("duration", XmlConvert.ToString(effect.Timing.Duration * 1000));
 				writer.WriteAttributeString("xScaleBy", "200");
 				writer.WriteAttributeString("target", "{" + shapeId + "}");
 				writer.WriteEndElement();

@@ -23,7 +23,7 @@ namespace ppt2swf.effects
 
 				writer.WriteStartElement("ContinuousVisibility", "coral.effects.*");
 				writer.WriteAttributeString("target", "{" + shapeId + "}");
-				writer.WriteAttributeString("duration", Convert.ToString(effect.Timing.Duration * 1000 - 1));
+				writer.WriteAttributeString("duration", XmlConvert.ToString(effect.Timing.Duration * 1000 - 1));
 				writer.WriteEndElement();
 			}
 
@@ -38,7 +38,7 @@ namespace ppt2swf.effects
 				writer.WriteAttributeString("alphaTo", "0");
 			}
 
-			writer.WriteAttributeString("duration", Convert.ToString(effect.Timing.Duration * 1000));
+			writer.WriteAttributeString("duration", XmlConvert.ToString(effect.Timing.Duration * 1000));
 
 			AddAfterEffect();
 

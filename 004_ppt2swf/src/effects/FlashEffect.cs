@@ -201,7 +201,7 @@ namespace ppt2swf.effects
             {
                 double d = GetDuration() * 1000;
                 writer.WriteStartElement("CustomSound", "coral.effects.*");
-                writer.WriteAttributeString("duration", Convert.ToString(d));
+                writer.WriteAttributeString("duration", XmlConvert.ToString(d));
                 writer.WriteAttributeString("source", Ppt2SwfUtils.getEmbedPath(@"../../../" + sSndId + ".mp3"));
                 writer.WriteAttributeString("target", "{" + targetId + "}");
                 if (d == 0)

@@ -63,7 +63,7 @@ namespace ppt2swf.effects {
 
                 writer.WriteAttributeString("xBy",XmlConvert.ToString((-1)*distanceX));
                 writer.WriteAttributeString("yBy",XmlConvert.ToString((-1)*distanceY));
-                writer.WriteAttributeString("duration",Convert.ToString(effect.Timing.Duration*1000));
+                writer.WriteAttributeString("duration",XmlConvert.ToString(effect.Timing.Duration*1000));
                 AddAfterEffect();
                 writer.WriteEndElement();	//move1
                 writer.WriteStartElement("Move",mxmlns);
@@ -80,7 +80,7 @@ namespace ppt2swf.effects {
                 writer.WriteStartElement("Parallel",mxmlns);
                 writer.WriteStartElement("ContinuousVisibility","coral.effects.*");
                 writer.WriteAttributeString("target","{"+shapeId+"}");
-                writer.WriteAttributeString("duration",Convert.ToString(effect.Timing.Duration*1000-1));
+                writer.WriteAttributeString("duration",XmlConvert.ToString(effect.Timing.Duration*1000-1));
                 writer.WriteEndElement();
                 writer.WriteStartElement("Sequence",mxmlns);
                 writer.WriteAttributeString("target","{"+shapeId+"}");
@@ -94,7 +94,7 @@ namespace ppt2swf.effects {
                 writer.WriteEndElement(); //move
                 writer.WriteStartElement("Move",mxmlns);
                 writer.WriteAttributeString("effectStart",shapeId+".visible=true");
-                writer.WriteAttributeString("duration",Convert.ToString(effect.Timing.Duration*1000));
+                writer.WriteAttributeString("duration",XmlConvert.ToString(effect.Timing.Duration*1000));
                 writer.WriteAttributeString("xBy",XmlConvert.ToString(distanceX));
                 writer.WriteAttributeString("yBy",XmlConvert.ToString(distanceY));
                 writer.WriteEndElement(); //move

@@ -28,7 +28,7 @@ namespace ppt2swf.effects
 			writer.WriteAttributeString("showTarget", effect.Exit == MsoTriState.msoTrue ? "false" : "true");
 			writer.WriteAttributeString("effectStart", id + ".visible=true");
 			AddAfterEffect();
-			writer.WriteAttributeString("duration", Convert.ToString(effect.Timing.Duration * 1000));
+			writer.WriteAttributeString("duration", XmlConvert.ToString(effect.Timing.Duration * 1000));
 			writer.WriteEndElement();
 		}
 	}
