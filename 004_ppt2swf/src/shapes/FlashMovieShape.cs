@@ -124,6 +124,9 @@ namespace ppt2swf.shapes {
         }
 
         private String getExtensionName(String filename) {
+            if (filename.Length < 4) {
+                return String.Empty;
+            }
             return filename.Substring(filename.Length - 4, 4);
         }
 
