@@ -117,7 +117,7 @@ namespace ppt2swf.shapes {
 
                             int len = 0;
 
-                            if (tr.ParagraphFormat.TextDirection == PpDirection.ppDirectionRightToLeft)
+                            if (trPara.ParagraphFormat.TextDirection == PpDirection.ppDirectionRightToLeft)
                             {
                                 trLine.Text = trLine.Text.Replace("\v", "");
                                 len = addTextChunk(shape, trLine, pCount + 1, lStart, wStart);
@@ -218,7 +218,7 @@ namespace ppt2swf.shapes {
                     leading = chunk.ParagraphFormat.SpaceWithin;
                     break;
             }
-            writer.WriteAttributeString("leading", System.Convert.ToString(leading));
+            writer.WriteAttributeString("leading", XmlConvert.ToString(leading));
             if (shape.Rotation != 0)
                 writer.WriteAttributeString("rotation", XmlConvert.ToString(shape.Rotation));
 
