@@ -75,6 +75,9 @@ namespace ppt2swf.utils
                     sb.Append(")");
                     break;
 
+                case PpNumberedBulletStyle.ppBulletArabicPlain:
+                    break;
+
                 default:
                     sb.Append(".");
                     break;
