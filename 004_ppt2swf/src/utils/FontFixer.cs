@@ -84,7 +84,7 @@ namespace ppt2swf.utils {
 		    foreach(List<int> checkedGlyphs in charsUsed.Values) {
 		    	foreach(int charAsInt in checkedGlyphs) {
 					string c=char.ConvertFromUtf32(charAsInt);
-					if (!fontGlyphs.Contains(c.ToCharArray()[0])) {
+					if (!fontGlyphs.Contains(c[0]) || (c.Length > 1 && !fontGlyphs.Contains(c[1]))) {
 						logger.Info("character U+" + Convert.ToString(charAsInt, 16).PadLeft(4, '0') + " was not found in font " + originalFontName);
 						unsupportedGlyphFound = true;
 						break;
@@ -132,7 +132,7 @@ namespace ppt2swf.utils {
 						if (charAsInt >= 0xF021 && charAsInt <= 0xF0FF) {
 							return "Wingdings";
 						}
-						if (!fontGlyphs.Contains(c.ToCharArray()[0])) {
+						if (!fontGlyphs.Contains(c[0]) || (c.Length > 1 && !fontGlyphs.Contains(c[1]))) {
 							unsupportedGlyphFound = true;
 							break;
 						}
