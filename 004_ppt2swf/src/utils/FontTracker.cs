@@ -210,6 +210,7 @@ namespace ppt2swf.utils
                 //This is necessary in order to resolve cases where a font is returned with an 
                 //LCID (locale id) mismatch e.g. Wingdings (JP) <> Wingdings (ENGLISH)
                 fontFamilyNameLangSpecific = fontFamily.GetName(LANG_INVARIANT);
+                fontFamily.Dispose();
 
                 if (systemFonts.ContainsKey(fontFamilyNameLangSpecific))
                 {
