@@ -397,7 +397,7 @@ namespace ppt2swf.utils
                 case PpPlaceholderType.ppPlaceholderObject:
                     try
                     {
-                        System.Drawing.Image.FromFile(shape.LinkFormat.SourceFullName);
+                        System.Drawing.Image.FromFile(shape.LinkFormat.SourceFullName).Dispose();
                         wrapper = new LinkedPictureShape(writer, shape, swfDir);
                     }
                     catch (Exception ex)
@@ -533,23 +533,32 @@ namespace ppt2swf.utils
             pProcess.StartInfo.FileName = lamePath;
             logger.Info("Invoking LAME at " + lamePath);
             logger.Info("Arguments: " + sArguments);
+            bool started = false;
             try {
                 pProcess.Start();
+                started = true;
                 pProcess.WaitForExit();
-            } catch {
+            } catch (Exception ex) {
                 // Explicitly catch File not found errors
+                logger.Info("Cannot run LAME at " + lamePath, ex);
             }
 
-            int retVal = pProcess.ExitCode;
+            int retVal = (started && pProcess.HasExited) ? pProcess.ExitCode : -1;
             bool conversionSuccessful = (retVal == 0);
             logger.Debug("Lame return code: " + retVal);
-            if (!pProcess.HasExited)
+            if (started && !pProcess.HasExited)
             {
                 pProcess.Kill();
             }
+            pProcess.Dispose();
             if (conversionSuccessful)
             {
                 File.Move(mp3File + "_temp.mp3", mp3File);
+            }
+            else if (tempConvert)
+            {
+                File.Move(conversionSource, mp3File);
+                tempConvert = false;
             }
             // Cleanup files
             if (tempConvert)
@@ -602,8 +611,9 @@ namespace ppt2swf.utils
             startString = "status tempsound time format";
             intResult = mciSendString(startString, sbShortPathName, 1024, callBackWindow);
             logger.Info("MCI results: intResult: " + intResult + "; Desc: " + sbShortPathName + "; Error? " + mciGetErrorString(intResult, sbErrorText, 1024));
-            if (intResult == -1)
+            if (intResult != 0)
             {
+                mciSendString("close all", sbShortPathName, 1024, IntPtr.Zero);
                 return -1;
             }
 
@@ -613,8 +623,9 @@ namespace ppt2swf.utils
                 startString = "set tempsound time format milliseconds";
                 intResult = mciSendString(startString, sbShortPathName, 1024, callBackWindow);
                 logger.Info("MCI results: intResult: " + intResult + "; Desc: " + sbShortPathName + "; Error? " + mciGetErrorString(intResult, sbErrorText, 1024));
-                if (intResult == -1)
+                if (intResult != 0)
                 {
+                    mciSendString("close all", sbShortPathName, 1024, IntPtr.Zero);
                     return -1;
                 }
             }
@@ -623,8 +634,9 @@ namespace ppt2swf.utils
             startString = "status tempsound length";
             intResult = mciSendString(startString, sbShortPathName, 1024, callBackWindow);
             logger.Info("MCI results: intResult: " + intResult + "; Desc: " + sbShortPathName + "; Error? " + mciGetErrorString(intResult, sbErrorText, 1024));
-            if (intResult == -1)
+            if (intResult != 0)
             {
+                mciSendString("close all", sbShortPathName, 1024, IntPtr.Zero);
                 return -1;
             }
 
@@ -678,7 +690,7 @@ namespace ppt2swf.utils
         //Escapes curly brackets (they signal embedded style expressions)
         private static string cleanAttributeString(string text)
         {
-            return text.Replace("{", "\\{").Replace("}", "\\}").Replace(@"\\", @"\\\");
+            return text.Replace("{", "\\{").Replace("}", "\\}");
         }
 
         /// <summary>
@@ -1282,7 +1294,7 @@ namespace ppt2swf.utils
                     // replace with real font alias else sub-subscripts
                     // will fail to render properly.
                     XmlNodeList nl = fontClone.ChildNodes;
-                    for (int j = 0; j < nl.Count; j++)
+                    for (int j = nl.Count - 1; j >= 0; j--)
                     {
                         XmlNode node = nl.Item(j);
                         if (node.Name == "FONT" && node.Attributes.GetNamedItem("FACE") != null)
