@@ -61,8 +61,8 @@ namespace ppt2swf.utils
 		public static void initialize()
 		{
 			file = new FileInfo(filePath);
-			// AppendText adds to any existing file at this path rather than replacing it.
-			writer = file.AppendText();
+			// CreateText replaces any existing file at this path rather than adding to it.
+			writer = file.CreateText();
 			writer.WriteLine("<html>");
 			writer.WriteLine("<head>");
 			writer.WriteLine("<meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\"/>");
@@ -95,6 +95,7 @@ namespace ppt2swf.utils
 				writer.WriteLine("</body></html>");
 				writer.Flush();
 				writer.Close();
+				writer = null;
 			}
 
 			// Because these are reset, the next conversion must call setPath and setTitle again
@@ -103,7 +104,7 @@ namespace ppt2swf.utils
 			filePath = ""; // reset it
 			title = ""; // reset it
 
-			return file.Length;
+			return file != null ? file.Length : 0;
 		}
 		#endregion
 
