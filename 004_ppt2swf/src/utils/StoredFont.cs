@@ -167,7 +167,7 @@ namespace ppt2swf.utils {
 			foreach (int charAsInt in charList) {
 				sb.Append("U+" + Convert.ToString(charAsInt, 16).PadLeft(4, '0') + ",");
 			}
-			if (sb.Length > 0) {
+			if (charList.Count > 0) {
 				sb.Remove(sb.Length-1, 1);
 			}
 			sb.Append("',");
