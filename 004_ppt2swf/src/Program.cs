@@ -18,15 +18,15 @@ namespace ppt2swf
             Application oPpt = new Microsoft.Office.Interop.PowerPoint.Application();
             Presentation pres = oPpt.ActivePresentation;
 
-            string outDir = pres.Path + "\\" + Path.GetFileNameWithoutExtension(pres.Name) + "_coral_files\\";
+            string configDir = pres.Path + "\\" + Path.GetFileNameWithoutExtension(pres.Name) + "_coral_files\\";
             string installDir = (string)Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Example Vendor\\Coral\\Coral").GetValue("Install Path");
-            PptConverter cc = new PptConverter(pres, outDir, Path.GetTempPath(), installDir, "en");
+            PptConverter converter = new PptConverter(pres, configDir, Path.GetTempPath(), installDir, "en");
             
-            cc.CleanupFiles = false;
+            converter.CleanupFiles = false;
 
-            if (!cc.convertSlides(PptConverter.ConvertSettings.CONVERT_ALL))
-                throw cc.getException();
-            Console.WriteLine(cc.getTempOutputDir());
+            if (!converter.convertSlides(PptConverter.ConvertSettings.CONVERT_ALL))
+                throw converter.getException();
+            Console.WriteLine(converter.getTempOutputDir());
         }
     }
 }
