@@ -137,13 +137,13 @@ namespace TelbeTra
         {
             if (strType.ToUpper() == Constants.MANAGE_ATTACHMENTS_LINK_TYPE)
             {
-                return 0;
+                return NO_ERROR;
             }
             if (!File.Exists(strFilename))
             {
-                return 1;
+                return INVALID_FILE;
             }
-            return 0;
+            return NO_ERROR;
         }
 
         /// <summary>
@@ -153,7 +153,6 @@ namespace TelbeTra
         /// </summary>
         public override object proxy_ExternalInterfaceCall(object sender, ExternalInterfaceCallEventArgs e)
         {
-            object obj2 = null;
             try
             {
                 // The settings file is released for the length of each call and relocked in
@@ -166,7 +165,7 @@ namespace TelbeTra
                 }
                 if (e.FunctionCall.FunctionName == "extGetAttachment")
                 {
-                    return this.GetAttachmentsFromPresentationXML(int.Parse(e.FunctionCall.Arguments[0].ToString()), int.Parse(e.FunctionCall.Arguments[1].ToString()));
+                    return this.GetAttachmentsFromPublishXML(int.Parse(e.FunctionCall.Arguments[0].ToString()), int.Parse(e.FunctionCall.Arguments[1].ToString()));
                 }
                 if (e.FunctionCall.FunctionName == "extColorizeLink")
                 {
@@ -234,14 +233,8 @@ namespace TelbeTra
             {
                 this.LockSettingsFile();
             }
-            // obj2 is never assigned, so any function name not handled above is passed on to the
-            // base form.
-            object obj3 = obj2;
-            if (obj3 == null)
-            {
-                obj3 = base.proxy_ExternalInterfaceCall(sender, e);
-            }
-            return obj3;
+            // Any function name not handled above is passed on to the base form.
+            return base.proxy_ExternalInterfaceCall(sender, e);
         }
 
         /// <summary>
@@ -263,37 +256,37 @@ namespace TelbeTra
         {
             switch (intMsgCode)
             {
-                case 1:
+                case MSG_SAVE_BEFORE_EXIT:
                     return Globals.LANGUAGELOADER.GetMessageValue("UnsavedChanges");
 
-                case 2:
+                case MSG_HEADER_SLIDE:
                     return Globals.LANGUAGELOADER.GetLabelValue("ManageAttachments", "lblHeaderSlide");
 
-                case 3:
+                case MSG_HEADER_TYPE:
                     return Globals.LANGUAGELOADER.GetLabelValue("ManageAttachments", "lblHeaderType");
 
-                case 4:
+                case MSG_HEADER_DESCRIP:
                     return Globals.LANGUAGELOADER.GetLabelValue("ManageAttachments", "lblHeaderDescrip");
 
-                case 5:
+                case MSG_HEADER_FILE:
                     return Globals.LANGUAGELOADER.GetLabelValue("ManageAttachments", "lblHeaderFile");
 
-                case 6:
+                case MSG_BUTTON_CANCEL:
                     return Globals.LANGUAGELOADER.GetLabelValue("ManageAttachments", "btnCancel");
 
-                case 7:
+                case MSG_BUTTON_DONE:
                     return Globals.LANGUAGELOADER.GetLabelValue("ManageAttachments", "btnDone");
 
-                case 8:
+                case MSG_MANDATORY_FIELD:
                     return Globals.LANGUAGELOADER.GetMessageValue("MandatoryErrorTip");
 
-                case 20:
+                case MSG_LABEL_NOT_FOUND:
                     return Globals.LANGUAGELOADER.GetLabelValue("ManageAttachments", "lblFileNotFound");
 
-                case 100:
+                case MSG_LABEL_UNDO_TOOLTIP:
                     return Globals.LANGUAGELOADER.GetLabelValue("ManageAttachments", "lblUndoTooltip");
 
-                case 0x65:
+                case MSG_LABEL_DELETE_TOOLTIP:
                     return Globals.LANGUAGELOADER.GetLabelValue("ManageAttachments", "lblDeleteTooltip");
             }
             return "";
@@ -320,16 +313,16 @@ namespace TelbeTra
         {
             switch (intErrorCode)
             {
-                case 1:
+                case INVALID_FILE:
                     return Globals.LANGUAGELOADER.GetMessageValue("ManageAttachmentsFileIsMissing");
 
-                case 2:
+                case INVALID_URL:
                     return "";
 
-                case 3:
+                case REQUIRED_FIELD:
                     return Globals.LANGUAGELOADER.GetMessageValue("ManageAttachmentsLinkFileIsBlank");
 
-                case 4:
+                case CONFLICTING_FILES:
                     return string.Format(Globals.LANGUAGELOADER.GetMessageValue("ManageAttachmentsDuplicateLinkFile"), this.strSubErrorMsg[0], this.strSubErrorMsg[1]);
             }
             return "";
@@ -358,23 +351,23 @@ namespace TelbeTra
                 // counts as blank here.
                 if (this.strIncommingAttachmentData[j][3] == "")
                 {
-                    return 3;
+                    return REQUIRED_FIELD;
                 }
             }
             // Rebuilt here, once the blank check has passed.
             this.lstValidationMissingFiles = new List<string[]>();
             for (int k = 0; k < this.strIncommingAttachmentData.Count; k++)
             {
-                if (this.ValidateFile(this.strIncommingAttachmentData[k][3], this.strIncommingAttachmentData[k][4]) != 0)
+                if (this.ValidateFile(this.strIncommingAttachmentData[k][3], this.strIncommingAttachmentData[k][4]) != NO_ERROR)
                 {
                     this.lstValidationMissingFiles.Add(this.strIncommingAttachmentData[k]);
                 }
             }
             if (this.lstValidationMissingFiles.Count > 0)
             {
-                return 1;
+                return INVALID_FILE;
             }
-            return 0;
+            return NO_ERROR;
         }
 
         /// <summary>
@@ -404,14 +397,14 @@ namespace TelbeTra
             for (int i = 0; i < this.strIncommingAttachmentData.Count; i++)
             {
                 string key = this.strIncommingAttachmentData[i][0];
-                string str2 = "";
+                string strSlideName = "";
                 // Finds the slide's name for the error text. It stays empty if the id is not in
                 // strSlideIDs, and the last match wins.
                 for (int m = 0; m < this.strSlideIDs.Length; m++)
                 {
                     if (this.strSlideIDs[m] == key)
                     {
-                        str2 = this.strSlideNames[m];
+                        strSlideName = this.strSlideNames[m];
                     }
                 }
                 string item = this.strIncommingAttachmentData[i][3];
@@ -421,33 +414,33 @@ namespace TelbeTra
                 }
                 if (((List<string>) hashtable[key]).Contains(item))
                 {
-                    this.strSubErrorMsg = new string[] { str2, item };
-                    return 4;
+                    this.strSubErrorMsg = new string[] { strSlideName, item };
+                    return CONFLICTING_FILES;
                 }
                 ((List<string>) hashtable[key]).Add(item);
             }
             for (int j = 0; j < this.strIncommingAttachmentData.Count; j++)
             {
-                string str4 = this.strIncommingAttachmentData[j][2].Trim();
-                string str5 = this.strIncommingAttachmentData[j][3];
-                string str6 = this.strIncommingAttachmentData[j][4];
+                string strDescription = this.strIncommingAttachmentData[j][2].Trim();
+                string strFile = this.strIncommingAttachmentData[j][3];
+                string strType = this.strIncommingAttachmentData[j][4];
                 // For files, the default description is the part after the last directory
                 // separator, e.g. "a.pdf" for C:\x\a.pdf; for links it is the whole trimmed link.
                 // A description that matches, case-sensitively, is blanked.
-                if (str6.ToUpper() == Constants.MANAGE_ATTACHMENTS_FILE_TYPE)
+                if (strType.ToUpper() == Constants.MANAGE_ATTACHMENTS_FILE_TYPE)
                 {
-                    if (str4 == str5.Substring(str5.LastIndexOf(Path.DirectorySeparatorChar) + 1).Trim())
+                    if (strDescription == strFile.Substring(strFile.LastIndexOf(Path.DirectorySeparatorChar) + 1).Trim())
                     {
                         this.strIncommingAttachmentData[j][2] = "";
                     }
                     continue;
                 }
-                if (str4 == str5.Trim())
+                if (strDescription == strFile.Trim())
                 {
                     this.strIncommingAttachmentData[j][2] = "";
                 }
             }
-            return 0;
+            return NO_ERROR;
         }
 
         /// <summary>
@@ -461,51 +454,51 @@ namespace TelbeTra
             {
                 if (bool.Parse(strArray[5]))
                 {
-                    return 5;
+                    return DIRTY_FORM;
                 }
                 // Needs strAttachmentData to be loaded, which happens once the attachment count or
                 // a row has been requested.
-                foreach (string[] strArray2 in this.strAttachmentData)
+                foreach (string[] strStoredRow in this.strAttachmentData)
                 {
-                    if (strArray2[1] == strArray[1])
+                    if (strStoredRow[1] == strArray[1])
                     {
-                        if (strArray2[0] != strArray[0])
+                        if (strStoredRow[0] != strArray[0])
                         {
-                            return 5;
+                            return DIRTY_FORM;
                         }
                         // A blank stored display name shows as the default description, so an
                         // incoming description equal to the file name part (for files) or the
                         // whole filename (for links) still counts as unchanged. For example, a
                         // stored name of "" with filename C:\x\a.pdf and an incoming "a.pdf" is
                         // not a change.
-                        if (strArray[2] != strArray2[3])
+                        if (strArray[2] != strStoredRow[3])
                         {
-                            if (strArray2[3] != "")
+                            if (strStoredRow[3] != "")
                             {
-                                return 5;
+                                return DIRTY_FORM;
                             }
                             if (strArray[4].ToUpper() == Constants.MANAGE_ATTACHMENTS_FILE_TYPE)
                             {
-                                if (strArray[2] != strArray2[4].Substring(strArray2[4].LastIndexOf(Path.DirectorySeparatorChar) + 1).Trim())
+                                if (strArray[2] != strStoredRow[4].Substring(strStoredRow[4].LastIndexOf(Path.DirectorySeparatorChar) + 1).Trim())
                                 {
-                                    return 5;
+                                    return DIRTY_FORM;
                                 }
                             }
-                            else if (strArray[2] != strArray2[4])
+                            else if (strArray[2] != strStoredRow[4])
                             {
-                                return 5;
+                                return DIRTY_FORM;
                             }
                         }
-                        if (strArray[3] != strArray2[4])
+                        if (strArray[3] != strStoredRow[4])
                         {
-                            return 5;
+                            return DIRTY_FORM;
                         }
                         // Only the first stored row with this id is compared.
                         break;
                     }
                 }
             }
-            return 0;
+            return NO_ERROR;
         }
 
         /// <summary>
@@ -542,7 +535,7 @@ namespace TelbeTra
         {
             if (this.strAttachmentData == null)
             {
-                this.GetAttachmentsFromPresentationXML();
+                this.GetAttachmentsFromPublishXML();
             }
             return this.strAttachmentData.Length;
         }
@@ -551,11 +544,11 @@ namespace TelbeTra
         /// Returns field i of stored row intAttachNum, loading the rows first if needed. Indexes
         /// follow the stored layout, so i = 4 gives the filename.
         /// </summary>
-        private string GetAttachmentsFromPresentationXML(int intAttachNum, int i)
+        private string GetAttachmentsFromPublishXML(int intAttachNum, int i)
         {
             if (this.strAttachmentData == null)
             {
-                this.GetAttachmentsFromPresentationXML();
+                this.GetAttachmentsFromPublishXML();
             }
             return this.strAttachmentData[intAttachNum][i];
         }
@@ -563,11 +556,11 @@ namespace TelbeTra
         /// <summary>
         /// Returns the whole stored row i, loading the rows first if needed.
         /// </summary>
-        private string[] GetAttachmentsFromPresentationXML(int i)
+        private string[] GetAttachmentsFromPublishXML(int i)
         {
             if (this.strAttachmentData == null)
             {
-                this.GetAttachmentsFromPresentationXML();
+                this.GetAttachmentsFromPublishXML();
             }
             return this.strAttachmentData[i];
         }
@@ -575,23 +568,23 @@ namespace TelbeTra
         /// <summary>
         /// Rebuilds strAttachmentData from the publish settings file and returns it.
         /// </summary>
-        private string[][] GetAttachmentsFromPresentationXML()
+        private string[][] GetAttachmentsFromPublishXML()
         {
             XmlDocument document = new XmlDocument();
             document.Load(this.strPublishSettingsFile);
-            XmlNode node3 = document.SelectSingleNode("//Attachments");
+            XmlNode attachmentsNode = document.SelectSingleNode("//Attachments");
             List<int> list = new List<int>();
             // Collects the slide ids that have an Attachment element, skipping hidden slides; each
             // slideId attribute must parse as an integer.
-            for (int i = 0; i < node3.ChildNodes.Count; i++)
+            for (int i = 0; i < attachmentsNode.ChildNodes.Count; i++)
             {
-                int item = int.Parse(node3.ChildNodes[i].Attributes["slideId"].Value);
+                int item = int.Parse(attachmentsNode.ChildNodes[i].Attributes["slideId"].Value);
                 if (!this.IsSlideIDHidden(item))
                 {
                     list.Add(item);
                 }
             }
-            List<int> list2 = new List<int>();
+            List<int> orderedSlideIds = new List<int>();
             if (this.strSlideIDs == null)
             {
                 this.GetAllSlideNames();
@@ -606,34 +599,34 @@ namespace TelbeTra
                 string s = strSlideIDs[index];
                 if (list.Contains(int.Parse(s)))
                 {
-                    list2.Add(int.Parse(s));
+                    orderedSlideIds.Add(int.Parse(s));
                 }
                 index++;
             }
-            list = list2;
-            List<string[]> list3 = new List<string[]>();
-            foreach (int num3 in list)
+            list = orderedSlideIds;
+            List<string[]> rows = new List<string[]>();
+            foreach (int slideId in list)
             {
                 // Only the first Attachment element for a slide is read.
-                XmlNode node = node3.SelectSingleNode("Attachment[@slideId = \"" + num3.ToString() + "\"]");
+                XmlNode node = attachmentsNode.SelectSingleNode("Attachment[@slideId = \"" + slideId.ToString() + "\"]");
                 // One buffer is filled per child element and cloned into the result, so rows do
                 // not share an array.
                 string[] item = new string[7];
                 item[0] = node.Attributes["slideId"].Value;
-                foreach (XmlNode node2 in node)
+                foreach (XmlNode attachNode in node)
                 {
-                    item[1] = node2.Attributes["id"].Value;
-                    item[2] = node2.SelectSingleNode("AttachType").InnerText;
-                    item[3] = node2.SelectSingleNode("DisplayName").InnerText;
-                    item[4] = node2.SelectSingleNode("Filename").InnerText;
-                    item[5] = (node2.SelectSingleNode("FileSize") == null) ? "" : node2.SelectSingleNode("FileSize").InnerText;
+                    item[1] = attachNode.Attributes["id"].Value;
+                    item[2] = attachNode.SelectSingleNode("AttachType").InnerText;
+                    item[3] = attachNode.SelectSingleNode("DisplayName").InnerText;
+                    item[4] = attachNode.SelectSingleNode("Filename").InnerText;
+                    item[5] = (attachNode.SelectSingleNode("FileSize") == null) ? "" : attachNode.SelectSingleNode("FileSize").InnerText;
                     // File rows get "True" or "False" from a disk check on the trimmed filename;
                     // other types always get "True".
                     item[6] = (item[2].ToUpper() == Constants.MANAGE_ATTACHMENTS_FILE_TYPE) ? File.Exists(item[4].Trim()).ToString() : true.ToString();
-                    list3.Add((string[]) item.Clone());
+                    rows.Add((string[]) item.Clone());
                 }
             }
-            this.strAttachmentData = list3.ToArray();
+            this.strAttachmentData = rows.ToArray();
             return this.strAttachmentData;
         }
 
