@@ -411,18 +411,18 @@ namespace TelbeTra
             Regex rTags = new Regex(@"(?<!\<FONT COLOR=""#0000ff""\>\<U\>)\<[Aa][\s\S]*?\>[\s\S]*?\</[Aa]\>");
             String strtoReturn = aStringOfHTMLText;
 
-            strtoReturn = rTags.Replace(strtoReturn, RegExMatchEvaluator1);
+            strtoReturn = rTags.Replace(strtoReturn, BlueUnderlinedLink);
 
             if (strtoReturn.Equals(aStringOfHTMLText)) return null;
             return strtoReturn;
         }
 
-        private string RegExMatchEvaluator2(Match m)
+        private string EmptyMatch(Match m)
         {
             return "";
         }
 
-        private string RegExMatchEvaluator1(Match m)
+        private string BlueUnderlinedLink(Match m)
         {
             string strTextToReturn = m.ToString();
             

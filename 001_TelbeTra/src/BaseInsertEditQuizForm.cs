@@ -560,13 +560,13 @@ namespace TelbeTra
 
             string returnValue = aStringOfHTMLText;
 
-            returnValue = r.Replace(returnValue, RegExMatchEvaluator1);
+            returnValue = r.Replace(returnValue, BlueUnderlinedLink);
 
             return returnValue.Equals(aStringOfHTMLText) ? null : returnValue;  // return null if no change
         }
 
 
-        private String RegExMatchEvaluator1(Match m)
+        private String BlueUnderlinedLink(Match m)
         {
             string textOfMatch = m.ToString();
             string returnValue = "<FONT COLOR=\"#0000ff\"><U>" + textOfMatch + "</U></FONT>";
