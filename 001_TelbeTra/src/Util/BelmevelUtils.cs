@@ -951,8 +951,7 @@ namespace TelbeTra.Util
 
 				foreach (Object str in al)
 				{
-					String strOjb = (String) str;
-					arrayOfStrings[i] = strOjb;
+					arrayOfStrings[i] = (String) str;
 					i++;
 				}
 			}

@@ -698,27 +698,27 @@ namespace ppt2swf.utils
         /// </summary>
         public static string htmlEncode(string htmlText)
         {
-            StringBuilder bla = new StringBuilder();
+            StringBuilder sb = new StringBuilder();
             for (int curr = 0; curr < htmlText.Length; curr++)
             {
                 char c = htmlText[curr];
                 switch ((int)c)
                 {
                     case 11: //vertical tab replaced with a line feed
-                        bla.Append("\n");
+                        sb.Append("\n");
                         break;
                     case 19: //replace the weird powerpoint apostrophe
-                        bla.Append("'");
+                        sb.Append("'");
                         break;
                     case 9: //replace tabs with spaces
-                        bla.Append(" ");
+                        sb.Append(" ");
                         break;
                     default:
-                        bla.Append(c);
+                        sb.Append(c);
                         break;
                 }
             }
-            return bla.ToString();
+            return sb.ToString();
         }
 
         /// <summary>
@@ -1276,12 +1276,12 @@ namespace ppt2swf.utils
         public static string InjectEmbeddedFonts(string strContent)
         {
             // Load the text content and make it a virtual XML document
-            XmlDocument strProcessed = new XmlDocument();
-            strProcessed.PreserveWhitespace = true;
-            strProcessed.InnerXml = "<CORAL_ROOT>" + escapeAmpersands(strContent) + "</CORAL_ROOT>";
+            XmlDocument docProcessed = new XmlDocument();
+            docProcessed.PreserveWhitespace = true;
+            docProcessed.InnerXml = "<CORAL_ROOT>" + escapeAmpersands(strContent) + "</CORAL_ROOT>";
 
             // Grab the list of font elements from the document
-            XmlNodeList fonts = strProcessed.GetElementsByTagName("FONT");
+            XmlNodeList fonts = docProcessed.GetElementsByTagName("FONT");
 
             // Iterate over all font elements defined in the fragment
             for (int i = 0; i < fonts.Count; i++)
@@ -1319,7 +1319,7 @@ namespace ppt2swf.utils
             }
 
             // Return the string that has been adapted
-            return unescapeAmpersands(strProcessed.GetElementsByTagName("CORAL_ROOT")[0].InnerXml);
+            return unescapeAmpersands(docProcessed.GetElementsByTagName("CORAL_ROOT")[0].InnerXml);
         }
 
         // Revised 2008-07-23 to address strict XML parser

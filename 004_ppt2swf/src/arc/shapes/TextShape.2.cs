@@ -112,8 +112,8 @@ namespace ppt2swf.arc.shapes
 
 			Box chunkBounds = GetBounds(chunk);
 
-			double hMul = -2; // PPT's text rendering is always centered with some extra padding
-			double vMul = 0; // So far PPT seemes to always get text positioning right
+			double hOffset = -2; // PPT's text rendering is always centered with some extra padding
+			double vOffset = 0; // So far PPT seemes to always get text positioning right
 
 
 			// adjust for "superscript" & "subscript"
@@ -122,7 +122,7 @@ namespace ppt2swf.arc.shapes
 				// A nonzero baseline offset moves the text by that offset minus 0.3, times the
 				// font size. At 0.5 and 20pt, Top rises by 4.
 				double offset = chunk.Font.BaselineOffset - 0.3;
-				vMul -= offset * chunk.Font.Size;
+				vOffset -= offset * chunk.Font.Size;
 			}
             
 			// Half the font size is added as padding to both dimensions; a 20pt size adds 10.
@@ -131,8 +131,8 @@ namespace ppt2swf.arc.shapes
 			Width = chunkBounds.Width + pad;
 			Height = chunkBounds.Height + pad;
 
-			Left = chunkBounds.Left + hMul;
-			Top = chunkBounds.Top + vMul;
+			Left = chunkBounds.Left + hOffset;
+			Top = chunkBounds.Top + vOffset;
 		}
 
 		public override void ApplyUpwardText() 
