@@ -98,7 +98,7 @@ namespace TelbeTra
 
                     if (publish)
                     {
-                        publishLoc = ((PublishWizard)(object)instance).publishLoc;
+                        publishLoc = ((PublishWizard)instance).publishLoc;
                     }
                 }
             }

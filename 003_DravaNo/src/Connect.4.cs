@@ -763,10 +763,10 @@ namespace DravaNo
                 {
                     foreach (Office.CommandBarControl mbCtrl in menuBar.Controls)
                     {
-                        if ((mbCtrl as Office.CommandBarControl).Caption == "&Coral")
+                        if (mbCtrl.Caption == "&Coral")
                         {
-                            (mbCtrl as Office.CommandBarControl).Visible = true;
-                            (mbCtrl as Office.CommandBarControl).Enabled = true;
+                            mbCtrl.Visible = true;
+                            mbCtrl.Enabled = true;
                             return;
                         }
                     }

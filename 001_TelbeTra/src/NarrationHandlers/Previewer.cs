@@ -113,7 +113,7 @@ namespace TelbeTra.NarrationHandlers
         private static bool StaticSimulateClick()
         {
             //Advance to next click
-            if (((Presentation)pPresentation).SlideShowWindow.View.State == PpSlideShowState.ppSlideShowRunning)
+            if (pPresentation.SlideShowWindow.View.State == PpSlideShowState.ppSlideShowRunning)
             {
                 if (CLICK_COUNT + 1 <= NUMBER_OF_CLICKS)
                 {
@@ -132,7 +132,7 @@ namespace TelbeTra.NarrationHandlers
 
         private static void NextClick()
         {
-            ((Presentation)pPresentation).SlideShowWindow.View.Next();
+            pPresentation.SlideShowWindow.View.Next();
         }
     }
 }

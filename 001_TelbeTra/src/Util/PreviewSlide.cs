@@ -128,7 +128,7 @@ namespace TelbeTra.Util
             ppt2swf.PptConverter converter = BelmevelUtils.GetConverter(thisPres,
                     tmpOutputDirPar, false, nw2);
 
-            converter.PreviewSlideID = (int)Globals.SELECTEDSLIDEID;
+            converter.PreviewSlideID = Globals.SELECTEDSLIDEID;
             if (!converter.convertSlides(PptConverter.ConvertSettings.NONE))
             {
                 throw converter.getException();
