@@ -838,11 +838,11 @@ namespace TelbeTra
             captureRectangle.Width -= 6;
             captureRectangle.Width -= 6;
 
-            Size targetSize = new Size(575, 365);
+            Size targetSize = new Size(Constants.TEMPLATES_THUMBNAIL_IMAGE_WIDTH, Constants.TEMPLATES_THUMBNAIL_IMAGE_HEIGHT);
 
             // The file is named after the player id, so a clone gets its own thumbnail and
             // re-saving overwrites the old one.
-            String filePath = BelmevelUtils.GetTemplateThumbnailsFolder() + Path.DirectorySeparatorChar + string.Format("{0}.png", template.Attributes["id"].Value);
+            String filePath = BelmevelUtils.GetTemplateThumbnailsFolder() + Path.DirectorySeparatorChar + string.Format(Constants.TEMPLATES_THUMBNAIL_IMAGE_FILENAME, template.Attributes["id"].Value);
 
             ScreenCapture.SaveDesktopScreenShot(captureRectangle, targetSize, filePath, ImageFormat.Png);
         }

@@ -732,13 +732,13 @@ namespace DravaNo
                         int prefixLength;
                         if (aClickCommand.ID.StartsWith("dmnEditPlayer"))
                         {
-                            prefixLength = "TemplateForm".Length + 36;
+                            prefixLength = "TemplateForm".Length + Constants.GUID_LENGTH;
                             if (aClickCommand.Action.Length > prefixLength)
                                 aClickCommand.Action = aClickCommand.Action.Substring(0, prefixLength);
                         }
                         else
                         {
-                            prefixLength = "CloneExistingPlayer".Length + 36;
+                            prefixLength = "CloneExistingPlayer".Length + Constants.GUID_LENGTH;
                             if (aClickCommand.Action.Length > prefixLength)
                                 aClickCommand.Action = aClickCommand.Action.Substring(0, prefixLength);
                         }

@@ -71,7 +71,7 @@ namespace DravaNo
             logger.Info("@CheckForMoreThan99999SlideID: Starting Check.");
 			foreach (PowerPoint.Slide s in _activePresentation.Slides)
 			{
-				if (s.SlideID > 99999)
+				if (s.SlideID > Constants.SLIDE_ID_MAX)
 				{
 					System.Windows.Forms.MessageBox.Show(_LangLoader.GetMessageValue("MaxSlideIDExceeded"),
                         "Coral");
