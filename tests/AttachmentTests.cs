@@ -13,7 +13,7 @@ using static Coral.Tests.DialogDriver;
 
 namespace Coral.Tests
 {
-    /// <summary>Attachments, custom tabs and Flash movies (jobs 5 to 8), each dialog started as Program.Main starts it.</summary>
+    /// <summary>Attachments, custom tabs and Flash movies, each dialog started as Program.Main starts it.</summary>
     [Collection("CoralPE dialogs")]
     public class AttachmentTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Coral.Tests
 {
-    /// <summary>Job 28: FlexChecker puts the Flex SDK (a folder or a zip) and Java's msvcr71.dll into &lt;Install Path&gt;flex.</summary>
+    /// <summary>FlexChecker puts the Flex SDK (a folder or a zip) and Java's msvcr71.dll into &lt;Install Path&gt;flex.</summary>
     public class FlexCheckerTests
     {
         private const string FlexKey = @"SOFTWARE\GarvaLio\Coral\Coral";

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Coral.Tests
 {
-    /// <summary>RegisterCoralPE (job 27): the trial registration form and the licence request, against the licence-server stand-in.</summary>
+    /// <summary>RegisterCoralPE: the trial registration form and the licence request, against the licence-server stand-in.</summary>
     [Collection("CoralPE dialogs")]
     public class LicenseTests
     {

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Coral.Tests
 {
-    /// <summary>Jobs 18 to 20: manage, edit, clone, import and export player templates.</summary>
+    /// <summary>Manage, edit, clone, import and export player templates.</summary>
     public class PlayerTests
     {
         private const string Standard = "6f1c2a8e-3b4d-4e5f-9a0b-1c2d3e4f5a6b";

@@ -13,7 +13,7 @@ using Xunit;
 namespace Coral.Tests
 {
     /// <summary>
-    /// ppt2swf (job 26): a presentation made in the Office stand-in, converted as CoralPE's preview and publish do.
+    /// ppt2swf: a presentation made in the Office stand-in, converted as CoralPE's preview and publish do.
     /// </summary>
     [Collection("CoralPE dialogs")]
     public class Ppt2SwfTests

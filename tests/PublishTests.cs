@@ -22,7 +22,7 @@ using Xunit;
 namespace Coral.Tests
 {
     /// <summary>
-    /// Jobs 13 to 17: preview a slide or the presentation, the publish wizard, publish to the web
+    /// Preview a slide or the presentation, the publish wizard, publish to the web
     /// (folder, zip, FTP) and to an LMS. Each job starts as Program.Main starts it behind the licence
     /// check, on a 3-slide presentation with a callout (slide 1), a quiz with an image (slide 2), an attached
     /// file (slide 3), a link to the whole presentation and two custom tabs. Dialogs are answered the way a user would.
