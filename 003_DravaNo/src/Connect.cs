@@ -526,7 +526,7 @@ namespace DravaNo
             strOldFileSettingsLocation = xmlPublishSettingsLocation.InnerText;
             strOldVersion = xmlVersion.InnerText;
 
-            if (CurrentVersionIsLessThanOrEqualTo(xmlVersion.InnerText))
+            if (CurrentVersionIsGreaterThanOrEqualTo(xmlVersion.InnerText))
             {
                 xmlVersion.InnerText = TelbeTra.Base.Constants.BELMEVEL_VERSION;
             }
@@ -549,11 +549,11 @@ namespace DravaNo
         }
 
         /// <summary>
-        /// Determines if the current version is less than the version to compare to or not.
+        /// Determines if the current version is at least the version to compare to.
         /// </summary>
         /// <param name="strVersionToCompare">The version which is to be compared to the current version.</param>
         /// <returns>A boolean indicating the success of the comparison.</returns>
-        private bool CurrentVersionIsLessThanOrEqualTo(String strVersionToCompare)
+        private bool CurrentVersionIsGreaterThanOrEqualTo(String strVersionToCompare)
         {
             string[] szCurrentVNo = TelbeTra.Base.Constants.BELMEVEL_VERSION.Split('.');
             if (String.IsNullOrEmpty(strVersionToCompare))
