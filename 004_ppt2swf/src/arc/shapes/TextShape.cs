@@ -1,238 +1,168 @@
+/*
+ * Captures one run of text from a shape or text range, with its string, font size, style flags,
+ * font alias, colour and bounds, and writes it as a positioned MXML Text element. Wrap must run
+ * before WriteMxml, since it fills the fields that WriteMxml and the rotation helpers read. The
+ * upward and downward methods swap width and height and turn the box by 90 degrees for vertical
+ * text.
+ */
 using System;
+using Microsoft.Office.Interop.PowerPoint;
 using System.Xml;
-using System.Drawing;
-using PowerPoint = Microsoft.Office.Interop.PowerPoint;
 
-using ppt2swf.utils;
-using System.Drawing.Text;
-
-namespace ppt2swf.arc.shapes
+namespace ppt2swf.arc.shapes 
 {
-	public enum TextDirection
-    {
-        Rotation, Stacked, Upward, Downward
-    };
-	
-	
-	abstract class BaseTextShape : BaseShape, ITextShape
+	/// <summary>
+	/// Summary description for TextShape.
+	/// </summary>
+	internal class TextShape : BaseTextShape 
 	{
+		private bool _bold = false;
+		private bool _italic = false;
+		private bool _underline = false;
 
-		protected string _text = "";
-
-        protected double _fontSize;
-
-        protected string _fontName = "";
-
-        protected TextDirection _textDir;
-
-		protected int _color;
-
-
-        public TextDirection Direction
-        {
-            get { return _textDir; }
-            set { _textDir = value;}
-        }
-
-        public string Text
-        {
-            get { return _text; }
-        }
-
-        public double FontSize
-        {
-            get { return _fontSize; }
-        }
-
-        public abstract void Wrap(PowerPoint.TextRange tr);
-
-        public abstract void ApplyUpwardText();
-
-        public abstract void ApplyDownwardText();
-
-        protected void WriteFontProperties(System.Xml.XmlWriter writer)
+		public override void Wrap(Shape shape) 
 		{
-			writer.WriteAttributeString("fontSize",XmlConvert.ToString(_fontSize));
-			writer.WriteAttributeString("fontFamily",_fontName);
-			writer.WriteAttributeString("color",Ppt2SwfUtils.colorToString(_color));
-            writer.WriteAttributeString("condenseWhite", "false");
-			writer.WriteAttributeString("selectable","false");
+			base.Wrap(shape);
+
+			// A shape without a text frame is rejected, but only after the base wrap has already
+			// run.
+			if (shape.HasTextFrame != Microsoft.Office.Core.MsoTriState.msoTrue)
+				throw new InvalidOperationException();
+
+			TextRange tr = shape.TextFrame.TextRange;
+			Wrap(tr);
 		}
 
-        //Get bounds
-        protected Box GetBounds(PowerPoint.TextRange tr)
-        {    
-            double left;
-            double top;
-            double width;
-            double height;
-            float x1;
-            float y1;
-            float x2;
-            float y2;
-            float x3;
-            float y3;
-            float x4;
-            float y4;
-            tr.RotatedBounds(out x1, out y1, out x2, out y2, out x3, out y3, out x4, out y4);
-            left = x1;
-            top = y1;
-            width = (double)Math.Sqrt((double)((y2 - y1) * (y2 - y1) + (x2 - x1) * (x2 - x1)));
-            height = (double)Math.Sqrt((double)((y3 - y2) * (y3 - y2) + (x3 - x2) * (x3 - x2)));
-            return new Box(left, top, width, height);
-        }
-	}
+		public override void Wrap(TextRange tr) 
+		{
+			_text = tr.Text;
 
-    //Reflects one line paragraph
-    class Bullet : BaseTextShape
-    {
-        double _leftMargin;
+			// Empty text returns before the font and position fields are set, so they keep
+			// whatever values they held before.
+			if (_text.Length == 0)
+				return;
 
-        double _firstMargin;
+			_fontSize = tr.Font.Size;
+			// Superscript or subscript text is sized at 0.66 of its font size, so 18pt becomes
+			// 11.88pt.
+			if (tr.Font.Superscript == Microsoft.Office.Core.MsoTriState.msoTrue ||
+				tr.Font.Subscript == Microsoft.Office.Core.MsoTriState.msoTrue)
+				_fontSize = _fontSize * 0.66;
+			_bold = (tr.Font.Bold == Microsoft.Office.Core.MsoTriState.msoTrue);
+			_italic = (tr.Font.Italic == Microsoft.Office.Core.MsoTriState.msoTrue);
+			_underline = (tr.Font.Underline == Microsoft.Office.Core.MsoTriState.msoTrue);
+			_fontName = utils.FontTracker.getFontAlias(tr.Font.Name, _bold, _italic, _text);
+			_color = tr.Font.Color.RGB;
 
-        double _textLeft;
+			GetPosition(tr);
+		}
 
-        double _textTop;
+		public override void WriteMxml(XmlWriter writer) 
+		{
+			writer.WriteStartElement("Text", "http://www.adobe.com/2006/mxml");
 
-        double _offsetX;
-        double _offsetY;
+			WritePosition(writer);
 
-        public ITextShape AttachedText;
+			writer.WriteAttributeString("text", _text);
 
-        public override void Wrap(PowerPoint.TextRange tr)
-        {
-            PowerPoint.TextFrame txtfrm = null;
+			WriteFontProperties(writer);
 
-            try
-            {
-                txtfrm = (PowerPoint.TextFrame)tr.Parent;
-                _leftMargin = Math.Max(txtfrm.Ruler.Levels[tr.IndentLevel].LeftMargin, -9);
-                _firstMargin = Math.Max(txtfrm.Ruler.Levels[tr.IndentLevel].FirstMargin, -9);
-            }
-            catch (InvalidCastException) { }
+			if (_bold)
+				writer.WriteAttributeString("fontWeight", "bold");
 
-            PowerPoint.BulletFormat bulletFormat = tr.Runs(1, 1).ParagraphFormat.Bullet;
+			if (_italic)
+				writer.WriteAttributeString("fontStyle", "italic");
 
-            _text = "";
+			if (_underline)
+				writer.WriteAttributeString("textDecoration", "underline");
 
-            _fontSize = bulletFormat.Font.Size;
-            if (bulletFormat.UseTextColor == Microsoft.Office.Core.MsoTriState.msoTrue)
-            {
-                _color = tr.Runs(1, 1).Font.Color.RGB;
-            }
-            else
-            {
-                _color = bulletFormat.Font.Color.RGB;
-            }
+			writer.WriteEndElement();
 
-            string font = "Arial";
-            switch (bulletFormat.Type)
-            {
-                case PowerPoint.PpBulletType.ppBulletNumbered:
-                    font = bulletFormat.Font.Name;
-                    _text = BulletUtils.convertNumberFormat(bulletFormat.Style, bulletFormat.Number);
-                    break;
-                case PowerPoint.PpBulletType.ppBulletPicture:
-                    _text = char.ConvertFromUtf32(0x2022);
-                    break;
-                case PowerPoint.PpBulletType.ppBulletUnnumbered:
-                    font = bulletFormat.Font.Name;
+			// In debug mode, a blue outline of the rotated bounds follows each text element.
+			if (DebugMode)
+				WriteBorders(writer);
+		}
 
-                    if (font.ToUpper().Contains("WINGDINGS"))
-                    {
-                        if (bulletFormat.Character < 0xF021)
-                        {
-                            bulletFormat.Character = bulletFormat.Character + 0xF000;
-                        }
-                        _text = char.ConvertFromUtf32(bulletFormat.Character);
-                    }
-                    else
-                    {
-                        _text = char.ConvertFromUtf32(bulletFormat.Character);
-                    }
+		private void WriteBorders(XmlWriter writer) 
+		{
+			// Box and Rotation are swapped for the outline and restored afterwards, so the text
+			// element keeps its own values.
+			Box oldBox = Box;
+			Box = RotatedBounds;
+			double oldRot = Rotation;
+			Rotation = 0;
 
-                    break;
-            }
+			writer.WriteStartElement("Canvas", "http://www.adobe.com/2006/mxml");
+			WritePosition(writer);
 
-            this._fontName = FontTracker.getFontAlias(font, false, false, _text);
+			writer.WriteAttributeString("borderThickness", "1");
+			writer.WriteAttributeString("borderColor", "blue");
+			writer.WriteAttributeString("borderStyle", "solid");
 
-            //Calculate text bounds
-            Box rect = GetBounds(tr);
-            this._textLeft = rect.Left;
-            this._textTop = rect.Top;
- 
-            //Calculate bullet position
-            this.Left = GetBulletX(tr, bulletFormat);
-            this.Top = GetBulletY(tr, bulletFormat);
-        }
+			writer.WriteEndElement();				
 
-        public override void WriteMxml(System.Xml.XmlWriter writer)
-        {
-            writer.WriteStartElement("Text", "http://www.adobe.com/2006/mxml");
+			Box = oldBox;
+			Rotation = oldRot;
+		}
+
+		private void GetPosition(TextRange chunk) 
+		{
+			// There is a *lot* of experimentation in this function; it may not all be
+			// correct.
+
+			Box chunkBounds = GetBounds(chunk);
+
+			double hOffset = -2; // PPT's text rendering is always centered with some extra padding
+			double vOffset = 0; // So far PPT seemes to always get text positioning right
+
+
+			// adjust for "superscript" & "subscript"
+			if (chunk.Font.BaselineOffset != 0) 
+			{
+				// A nonzero baseline offset moves the text by that offset minus 0.3, times the
+				// font size. At 0.5 and 20pt, Top rises by 4.
+				double offset = chunk.Font.BaselineOffset - 0.3;
+				vOffset -= offset * chunk.Font.Size;
+			}
             
-            this.WritePosition(writer);
+			// Half the font size is added as padding to both dimensions; a 20pt size adds 10.
+			double pad = _fontSize / 2;
 
-            writer.WriteAttributeString("text", _text);
+			Width = chunkBounds.Width + pad;
+			Height = chunkBounds.Height + pad;
 
-            WriteFontProperties(writer);
+			Left = chunkBounds.Left + hOffset;
+			Top = chunkBounds.Top + vOffset;
+		}
 
-            writer.WriteEndElement();
-        }
+		public override void ApplyUpwardText() 
+		{
+			double rotRad = Rotation * Math.PI / 180;
 
-        protected virtual double GetBulletX(PowerPoint.TextRange tr, PowerPoint.BulletFormat bf)
-        {
-            _offsetX = Math.Max(Math.Abs(_firstMargin - _leftMargin), bf.Font.Size / 2);
+			double tmp = Width;
+			Width = Height;
+			Height = tmp;
 
-            double angle = Rotation * Math.PI / 180;
-            _offsetX *= Math.Abs(Math.Cos(angle));
+			Rotation -= 90;
 
-            return _textLeft - _offsetX;
-        }
+			// Example: at rotation 0, Left stays the same and Top moves down by the new width,
+			// which is the old height.
+			Left += Width * Math.Sin(rotRad);
+			Top += Width * Math.Cos(rotRad);
+		}
 
-        protected virtual double GetBulletY(PowerPoint.TextRange tr, PowerPoint.BulletFormat bf)
-        {
-            double an = Math.Cos(((Rotation + 90) % 360) * Math.PI / 180);
-            _offsetY = bf.Font.Size * an;
-            return _textTop + _offsetY;
-        }
+		public override void ApplyDownwardText() 
+		{
+			double rotRad = Rotation * Math.PI / 180;
 
-        public override void ApplyUpwardText()
-        {
-            this.Left = _textLeft + _offsetY;
-            this.Top = _textTop + _offsetX;
+			double tmp = Width;
+			Width = Height;
+			Height = tmp;
 
-            double angle = Rotation * Math.PI / 180;
-            double width = this.Width;
-            this.Width = this.Height;
-            this.Height = width;
+			Rotation += 90;
 
-            Rotation -= 90;
-
-            Left += Width * Math.Sin(angle);
-            Top += Width * Math.Cos(angle);
-        }
-
-        public override void ApplyDownwardText()
-        {
-            double angle = ((Rotation + 90) * Math.PI / 180);
-            if (AttachedText != null)
-            {
-                Box box = AttachedText.Box;
-                _textLeft = box.Right;
-                _textTop = box.Top;
-
-                double offX = _offsetX * Math.Cos(angle) + _offsetY *  Math.Sin(angle);
-                double offY = _offsetX * Math.Sin(angle) + _offsetY * Math.Cos(angle);
-
-                Left = _textLeft + offY;
-                Top = _textTop + offX;
-            }
-
-            double width = this.Width;
-            this.Width = this.Height;
-            this.Height = width;
-
-            Rotation += 90;
-        }
-     }
+			Left += Height * Math.Cos(rotRad);
+			Top += Height * Math.Sin(rotRad);
+		}
+	}
 }
