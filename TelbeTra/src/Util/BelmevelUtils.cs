@@ -879,16 +879,13 @@ namespace TelbeTra.Util
                 StreamReader cOut = compileProcess.StandardOutput;
                 StreamReader cError = compileProcess.StandardError;
 
-                string errorText = null;
-                System.Threading.Thread errorThread = new System.Threading.Thread(new System.Threading.ThreadStart(delegate() { errorText = cError.ReadToEnd(); }));
-                errorThread.Start();
+                System.Threading.Tasks.Task<string> errorRead = cError.ReadToEndAsync();
 
                 compileOutput = cOut.ReadToEnd().Trim();
-                errorThread.Join();
 
                 compileProcess.WaitForExit();
 
-                compileError = (errorText == null ? "" : errorText).Trim();
+                compileError = errorRead.Result.Trim();
 
                 compileMessages = compileOutput + "\n" + compileError;
 
