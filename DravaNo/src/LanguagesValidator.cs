@@ -104,7 +104,6 @@ namespace DravaNo
             rawXML.Read(barrRawXMLContent, 0, (int)rawXML.Length);
             BufferedStream buffStrm = new BufferedStream(rawXML);
             buffStrm.Close();
-            rawXML.Close();
             UTF8Encoding encodng = new UTF8Encoding();
             return encodng.GetString(barrRawXMLContent);
         }
