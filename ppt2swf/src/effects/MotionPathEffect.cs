@@ -1,6 +1,5 @@
 using System;
 using System.Xml;
-using System.Globalization;
 using ppt2swf.utils;
 using office = Microsoft.Office.Core;
 using PowerPoint = Microsoft.Office.Interop.PowerPoint;
@@ -17,7 +16,7 @@ namespace ppt2swf.effects{
             writer.WriteAttributeString("target","{"+shapeId+"}");
             writer.WriteAttributeString("effectStart",shapeId+".visible=true");
             writer.WriteAttributeString("motionPath",motionEffect.Path.ToUpper());
-            writer.WriteAttributeString("duration",Convert.ToString(effect.Timing.Duration*1000,CultureInfo.InvariantCulture));
+            writer.WriteAttributeString("duration",XmlConvert.ToString(effect.Timing.Duration*1000));
             writer.WriteAttributeString("scaleX","{mainCanvas.width}");
             writer.WriteAttributeString("scaleY","{mainCanvas.height}");
             writer.WriteEndElement();

@@ -22,7 +22,7 @@ namespace ppt2swf.effects
 				writer.WriteStartElement("Parallel", "http://www.adobe.com/2006/mxml");	
 				writer.WriteStartElement("ContinuousVisibility", "coral.effects.*");
 				writer.WriteAttributeString("target", "{" + targetShape + "}");
-				writer.WriteAttributeString("duration", System.Convert.ToString((effect.Timing.Duration*1000) - 1, System.Globalization.CultureInfo.InvariantCulture));
+				writer.WriteAttributeString("duration", XmlConvert.ToString((effect.Timing.Duration*1000) - 1));
 				writer.WriteEndElement();
 			}
 
@@ -55,7 +55,7 @@ namespace ppt2swf.effects
 
 			writer.WriteAttributeString("effectStart", targetShape + ".visible=true");
 			AddAfterEffect();
-			writer.WriteAttributeString("duration", System.Convert.ToString(effect.Timing.Duration*1000, System.Globalization.CultureInfo.InvariantCulture));
+			writer.WriteAttributeString("duration", XmlConvert.ToString(effect.Timing.Duration*1000));
 			writer.WriteEndElement();
 		
 			if (effect.Exit != Office.MsoTriState.msoTrue)
