@@ -30,7 +30,7 @@ namespace TelbeTra.Base
         public static string INSTALLED_SWF_TEMPLATES = "swf";
         public static string OUTPUT_PLAYER_FOLDER = "players";
         public static string XML_PLAYERS_IMAGEFILENAME_TAG = "imgfilename";
-        public static string XPATH_PLAYER_SETTINGS = JV_NAMESPACE + "PublishPresentation/PlayerSettings/*";
+        public static string XPATH_PLAYER_SETTINGS = JV_NAMESPACE + ":PublishPresentation/PlayerSettings/*";
         public static string PLAYER_FOLDER = "player";
         public static string PLAYERS_THUMBNAIL_FOLDER = OUTPUT_PLAYER_FOLDER + System.IO.Path.DirectorySeparatorChar + "thumb";
 
@@ -161,7 +161,7 @@ namespace TelbeTra.Base
         public static string FTP = "Ftp";
         public static string EMAIL = "Email";
 
-        public static string JV_NAMESPACE = "coral";
+        public const string JV_NAMESPACE = "coral";
 
         public static string PUBLISH_NAMESPACE = "urn:publish-schema";
         public static string GLOBAL_NAMESPACE = "urn:coral-settings-schema";
