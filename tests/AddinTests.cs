@@ -205,6 +205,8 @@ namespace Coral.Tests
                 Assert.Equal(TestEnvironment.InstallDir + "CoralPE.exe", process.StartInfo.FileName);
                 Assert.Equal("\"" + dir + "\" \"Lesson.ppt\" \"" + dir + "\\Lesson_coral_files\" InsertCallout "
                     + Process.GetCurrentProcess().MainWindowHandle + " " + pres.Slides[2].SlideID + " ", process.StartInfo.Arguments);
+                // Another presentation deactivates the lesson's window while CoralPE runs
+                host.Run(delegate { MakePresentation(host, "Other.ppt"); });
             }
             finally
             {

@@ -600,7 +600,8 @@ namespace DravaNo
             if (_appProcess != null)
             {
                 Control ctrl = Control.FromHandle(_appProcess.MainWindowHandle);
-                ctrl.Focus();
+                if (ctrl != null)
+                    ctrl.Focus();
             }
         }
 
