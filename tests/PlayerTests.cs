@@ -113,6 +113,31 @@ namespace Coral.Tests
                     Call(form, "Save", Call(form, "GetName"), Call(form, "GetUISettings"), language, Call(form, "GetComponents", language), "<true/>");
                 }));
             }
+
+            // A new image under the name of the player's own image, and a name with an apostrophe
+            string update = Path.Combine(TestEnvironment.NewTempDir("banner"), "coral-standard.png");
+            new Bitmap(30, 10).Save(update);
+            form = Start("TemplateForm", Standard);
+            Assert.Empty(Run(form, delegate
+            {
+                Call(form, "extShowXButton");
+                XmlDocument ui = Value(Call(form, "GetUISettings"));
+                Property(ui, "navPane", "imgFileName").InnerText = Value(Call(form, "SelectBanner")).InnerText;
+                string language = Call(form, "GetLanguage");
+                Call(form, "Save", "<string>Coral's Standard</string>", ui.OuterXml, language, Call(form, "GetComponents", language), "<true/>");
+            }, update));
+            string image = LoadPlayers().SelectSingleNode("//player[@id='" + Standard + "']/uisettings/navpane/imgfilename").InnerText;
+            using (Image stored = Image.FromFile(Path.Combine(PlayersFolder, "images", image)))
+                Assert.Equal(30, stored.Width);
+            form = Start("TemplateForm", Compact);
+            string free = null;
+            Assert.Empty(Run(form, delegate
+            {
+                Call(form, "extShowXButton");
+                free = Call(form, "CheckIfNotInUse", "<string>coral's standard</string>");
+                Call(form, "Cancel", "<true/>");
+            }));
+            Assert.Equal("<false/>", free);
         }
 
         [Fact]

@@ -491,12 +491,12 @@ namespace TelbeTra
                 string newImgBFilePath = images + newImgBFileName;
 
                 // Three cases. If the images folder has no file of that name, the file is copied
-                // in. If a file exists and its name differs from the player's current image, the
-                // file is copied under a free name and the movie is told. If a file exists with
-                // the current image's name, nothing is copied and that file is kept.
+                // in. If a file exists and the picked file is not the player's current image itself,
+                // the file is copied under a free name and the movie is told. If the picked file is
+                // the current image in the images folder, nothing is copied and that file is kept.
                 if (!File.Exists(newImgBFilePath))
                     File.Copy(newImgFileName, newImgBFilePath);
-                else if (newImgBFileName != this.template["uisettings"]["navpane"]["imgfilename"].InnerText)
+                else if (newImgBFileName != this.template["uisettings"]["navpane"]["imgfilename"].InnerText || !string.Equals(Path.GetFullPath(newImgFileName), Path.GetFullPath(newImgBFilePath), StringComparison.OrdinalIgnoreCase))
                 {
                     // GenerateCandidate puts the resolver before the extension, and File.Exists is
                     // the conflict test. For example, images\b.png with resolver R is tried as
@@ -704,7 +704,7 @@ namespace TelbeTra
         public bool CheckIfNotInUse(string name)
         {
             // Save a lower-cased version of the name.
-            string lowerName = name.Replace("'", "&apos;").ToLower();
+            string lowerName = name.ToLower();
 
             // Get the current player GUID.
             string currentPlayerGuid = template.Attributes["id"].Value;
