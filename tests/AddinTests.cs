@@ -219,7 +219,7 @@ namespace Coral.Tests
         public void ImportNarration_OnASlideWithANarration_AsksBeforeOverwriting()
         {
             Host host = NewHost();
-            Presentation pres = MakePresentation(host, "Lesson.ppt");
+            Presentation pres = MakePresentation(host, "Lesson.pptm");
             host.Load();
             host.Run(delegate { Call(host, "CheckBelmevelFilesExistence", pres); });
             host.Run(delegate { pres.Slides[1].Select(); });

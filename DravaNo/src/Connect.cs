@@ -187,7 +187,7 @@ namespace DravaNo
             }
             else
             {
-                withoutExtension = _applicationObject.ActivePresentation.Name.Substring(0, _applicationObject.ActivePresentation.Name.Length - 4);
+                withoutExtension = _applicationObject.ActivePresentation.Name.Substring(0, _applicationObject.ActivePresentation.Name.LastIndexOf("."));
             }
 
             return (withoutExtension);
